@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// One drawn route: a smoothed ribbon of quads, a direction arrow at its end, and debug outlines.
+/// </summary>
+public class PathSectionUnit
+{
+    GameObject			oArrowPrefab;
+    GameObject			oArrow;
+
+    bool              m_bShow = false;
+
+    List<Vector3>     ListPoint = new List<Vector3>();
+    List<PathBoundUnit> m_ListBoundUnit = new List<PathBoundUnit>();
+
+    List<Vector3>     points = new List<Vector3>();
+    float             m_lineWidth = 2f;
+
+    KSPassBezier     bezierPath = new KSPassBezier();
+    KSPassBezier     bezierPath2 = new KSPassBezier();
+
+	public PathSectionUnit ()
+    {
+
+    }
+    /// <summary>
+    /// Points are appended, not replaced, so call Clear before building again. The arrow reads the
+    /// last two input points, so at least two are needed. BuildBoundUnit needs ListPoint to hold at
+    /// least three entries.
+    /// </summary>
+    public void Build(List<Vector3> ListVector,Color color,float lineWidth,
+                      float arrowsize_width, float arrowsize_height)
+    {
+        m_lineWidth = lineWidth;
+        foreach (Vector3 vData in ListVector)
+        {
+            points.Add(vData);
+        }
+
+        bezierPath.Interpolate(points, 0.1f);
+        List<Vector3> ListDrawPoint = bezierPath.GetDrawingPoints2();
+        bezierPath2.SetControlPoints(ListDrawPoint);
+
+        List<Vector3> ListDrawPoint1 = bezierPath.GetDrawingPoints1();
+
+        for (int i = 0; i < ListDrawPoint1.Count; i++)
+        {
+            ListPoint.Add(ListDrawPoint1[i]);
+        }
+
+        BuildBoundUnit();
+
+        oArrowPrefab = KSPassRouteSystem.Instance.oArrowPrefab;
+        oArrow = GameObject.Instantiate(oArrowPrefab) as GameObject;
+        oArrow.name = "arrow";
+        // The arrow sits on the last raw waypoint, not the smoothed end, and faces along the final
+        // raw segment.
+        oArrow.transform.position = points[points.Count-1];
+
+        Renderer re = oArrow.GetComponent<Renderer>();
+        re.material.SetColor("_Color", color);
+
+        Vector3 vDir = points[points.Count - 1] - points[points.Count - 2];
+        vDir.Normalize();
+        oArrow.transform.rotation = Quaternion.LookRotation(vDir) * Quaternion.Euler(0, 0, 90);
+
+        // The arrow is shrunk almost to nothing on its local x axis. It keeps the two given sizes
+        // on y and z.
+        oArrow.transform.localScale = new Vector3(0.0001f, arrowsize_width, arrowsize_height);
+        oArrow.transform.parent = KSPassRouteSystem.Instance.oPathRoot.transform;
+
+        bezierPath.Clear();
+        bezierPath2.Clear();
+    }
+    public void Clear()
+    {
+        ListPoint.Clear();
+        foreach (PathBoundUnit data in m_ListBoundUnit)
+        {
+            data.Clear();
+        }
+        m_ListBoundUnit.Clear();
+
+        points.Clear();
+
+        if (oArrow)
+            GameObject.DestroyImmediate(oArrow);
+    }
+    public void SetShow(bool bShow)
+    {
+        m_bShow = bShow;
+        oArrow.SetActive(bShow);
+    }
+    /// <summary>
+    /// Six GL.Vertex3 calls per unit form two triangles. They must run between a GL.Begin and
+    /// GL.End set up by the caller.
+    /// </summary>
+    public void RenderPath()
+    {
+        if (!m_bShow)
+            return;
+            
+
+        for (int i = 0; i < m_ListBoundUnit.Count; ++i)
+        {
+            PathBoundUnit data = m_ListBoundUnit[i];
+
+            List<Vector3> ListData = data.m_ListVector;
+            // Corners are reordered so the triangles (off1, off2, off0) and (off0, off2, off3)
+            // share the off0-off2 diagonal and keep the same winding.
+            Vector3 t0 = ListData[1];
+            Vector3 t1 = ListData[0];
+            Vector3 t2 = ListData[2];
+            Vector3 t3 = ListData[3];
+
+            GL.Vertex3(t0.x, t0.y, t0.z);
+            GL.Vertex3(t2.x, t2.y, t2.z);
+            GL.Vertex3(t1.x, t1.y, t1.z);
+
+            GL.Vertex3(t1.x, t1.y, t1.z);
+            GL.Vertex3(t2.x, t2.y, t2.z);
+            GL.Vertex3(t3.x, t3.y, t3.z);
+        }
+    }
+    /// <summary>
+    /// Outlines only, drawn with Debug.DrawLine, which shows only in the editor.
+    /// </summary>
+    public void Render()
+    {
+        for (int i = 0; i < m_ListBoundUnit.Count; ++i)
+        {
+            PathBoundUnit data = m_ListBoundUnit[i];
+            data.Render();
+        }
+    }
+
+    /// <summary>
+    /// Builds one quad per consecutive pair of smoothed points. Each joint uses the averaged right
+    /// vector of the two segments. Every quad starts on the previous quad's end edge, so neighbours
+    /// meet without a gap.
+    /// </summary>
+    void BuildBoundUnit()
+    {
+        for (int i = 0; i < ListPoint.Count-2; ++i)
+        {
+            Vector3 vStartPoint = ListPoint[i];
+            Vector3 vMidPoint = ListPoint[i+1];
+            Vector3 vEndPoint = ListPoint[i + 2];
+
+            Vector3 vStartDir = vMidPoint - vStartPoint;
+            Vector3 vEndDir = vEndPoint - vMidPoint;
+
+            // Cross(up, dir) is horizontal and to the right of travel: dir (0,0,1) gives (1,0,0).
+            // A vertical or zero-length segment gives a zero vector, which makes that edge zero
+            // width.
+            Vector3 vStartRight = Vector3.Cross(Vector3.up, vStartDir);
+            vStartRight.Normalize();
+
+            Vector3 vEndRight = Vector3.Cross(Vector3.up, vEndDir);
+            vEndRight.Normalize();
+
+            // Example: a turn from +z to +x averages (1,0,0) and (0,0,-1) into about
+            // (0.71,0,-0.71).
+            Vector3 t = vStartRight + vEndRight;
+            t = t / 2;
+            t.Normalize();
+
+            PathBoundUnit temp = new PathBoundUnit();
+            if (i == 0)
+            {
+                temp.vStartRight = vStartRight;
+                temp.vEndRight = t;
+            }
+            else
+            {
+                temp.vStartRight = m_ListBoundUnit[i - 1].vEndRight;
+                temp.vEndRight = t;
+            }
+
+            temp.lineWidth = m_lineWidth;
+            temp.Set(vStartPoint, vMidPoint);
+            m_ListBoundUnit.Add(temp);
+        }
+
+        //lastdata
+        int v = ListPoint.Count-2;
+        // The last pair has no following segment, so its end edge uses only its own right vector.
+        // Index v-1 is the last unit the loop added.
+        Vector3 vStartPoint1 = ListPoint[v];
+        Vector3 vMidPoint1 = ListPoint[v + 1];
+        Vector3 vEndDir1 = vMidPoint1 - vStartPoint1;
+        Vector3 vEndRight1 = Vector3.Cross(Vector3.up, vEndDir1);
+        vEndRight1.Normalize();
+
+        PathBoundUnit temp1 = new PathBoundUnit();
+        temp1.vStartRight = m_ListBoundUnit[v-1].vEndRight;
+        temp1.vEndRight = vEndRight1;
+
+        temp1.lineWidth = m_lineWidth;
+        temp1.Set(vStartPoint1, vMidPoint1);
+        m_ListBoundUnit.Add(temp1);
+    }
+
+}
+
+
+/// <summary>
+/// A quad between two points. It is stored as four corners with the first repeated to close the
+/// outline.
+/// </summary>
+public class PathBoundUnit
+{
+    public Vector3  vStartRight = Vector3.zero;
+    public Vector3  vEndRight = Vector3.zero;
+    public float    lineWidth_Half;
+    public float    lineWidth = 2f;
+    public List<Vector3> m_ListVector = new List<Vector3>();
+
+    private Vector3 m_vStart = Vector3.zero;
+    private Vector3 m_vEnd = Vector3.zero;
+    private Vector3 m_Dir = Vector3.zero;
+
+    public PathBoundUnit()
+    {
+    }
+
+    /// <summary>
+    /// vStartRight, vEndRight and lineWidth must be assigned before this call, because Build reads
+    /// them.
+    /// </summary>
+    public void Set(Vector3 start, Vector3 vEnd)
+    {
+        lineWidth_Half = lineWidth /2;
+
+        m_vStart = start;
+        m_vEnd = vEnd;
+        m_Dir = m_vEnd - m_vStart;
+        m_Dir.Normalize();
+
+        Build();
+    }
+
+    private void Build()
+    {
+        // Each corner lies half the width from the centre line: lineWidth 2 puts the corners 1
+        // unit to either side.
+        Vector3 off0 = m_vStart + vStartRight * (lineWidth / 2);
+        Vector3 off1 = m_vStart + vStartRight * (lineWidth / -2);
+        Vector3 off2 = m_vEnd + vEndRight * (lineWidth / -2);
+        Vector3 off3 = m_vEnd + vEndRight * (lineWidth / 2);
+
+        m_ListVector.Clear();
+        m_ListVector.Add(off0);
+        m_ListVector.Add(off1);
+        m_ListVector.Add(off2);
+        m_ListVector.Add(off3);
+        m_ListVector.Add(off0);
+    }
+
+    public void Clear()
+    {
+        m_ListVector.Clear();
+    }
+
+    public void Render()
+    {
+        Color cColor = new Color();
+        cColor = Color.blue;
+        for (int i = 0; i < m_ListVector.Count - 1; ++i)
+            Debug.DrawLine(m_ListVector[i], m_ListVector[i + 1], cColor);
+    }
+}
