@@ -130,7 +130,7 @@ public class KJButton : MonoBehaviour {
                 if (_atlas == null)
                 {
                     _atlas = CreateTexture(m_strNormalAtlas);
-                    KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, _atlas);
+                    KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, _atlas, null);
                 }
                 m_NormalAtlas = _atlas;
             }
@@ -170,7 +170,7 @@ public class KJButton : MonoBehaviour {
                             if (_atlas == null)
                             {
                                 _atlas = CreateTexture(m_strSelectAtlas);
-                                KSTextureSystem.Instance.RegMaterial(m_strSelectAtlas, _atlas);
+                                KSTextureSystem.Instance.RegMaterial(m_strSelectAtlas, _atlas, null);
                             }
                             m_SelectAtlas = _atlas;
                         }
@@ -207,7 +207,7 @@ public class KJButton : MonoBehaviour {
                 if (_atlas == null)
                 {
                     _atlas = CreateTexture(m_strPressAtlas);
-                    KSTextureSystem.Instance.RegMaterial(m_strPressAtlas, _atlas);
+                    KSTextureSystem.Instance.RegMaterial(m_strPressAtlas, _atlas, null);
                 }
                 m_PressAtlas = _atlas;
             }

@@ -66,3 +66,23 @@ public static class KJUtils
         return (long)elapsedTime.TotalMilliseconds;
     }
 }
+
+public static class Extensions
+{
+    /// <summary>
+    /// Sets one component of localPosition and keeps the others.
+    /// </summary>
+    public static void SetLocalPositionX(this Transform t, float x)
+    {
+        Vector3 pos = t.localPosition;
+        pos.x = x;
+        t.localPosition = pos;
+    }
+
+    public static void SetLocalPositionY(this Transform t, float y)
+    {
+        Vector3 pos = t.localPosition;
+        pos.y = y;
+        t.localPosition = pos;
+    }
+}

@@ -163,7 +163,7 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
         }
         // A copy of the template, so setting this beacon's UVs leaves oResMesh and the other icons
         // unchanged.
-        Object_mesh = Instantiate(oResMesh) as Mesh; //500KB
+        Object_mesh = UnityEngine.Object.Instantiate(oResMesh) as Mesh; //500KB
         Object_mesh.uv = uv;
         mf.sharedMesh = Object_mesh;
         //--------------------------------------

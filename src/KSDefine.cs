@@ -28,3 +28,34 @@ public enum UXButtonType
 	BUTTON,
 	CHECK,
 };
+
+public enum UXType
+{
+	CANVAS,
+	BUTTON,
+	LABEL,
+	LIST,
+	LISTITEM,
+	DIALOG,
+	FRAME,
+};
+
+public enum UXFrameType
+{
+	PLAINCOLOR,
+	IMAGE,
+};
+
+public enum UXStretchType
+{
+	NONE,
+	HORIZONTAL,
+	VERTICAL,
+	BOTH,
+};
+
+public enum UXEventType
+{
+	Down,
+	UP,
+};

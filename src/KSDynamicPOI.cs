@@ -648,7 +648,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 			mesh.RecalculateBounds();
 			
 			BoxCollider collider = obj.GetComponent<BoxCollider>();
-			Destroy(collider);
+			UnityEngine.Object.Destroy(collider);
 			
 			collider = obj.AddComponent<BoxCollider>();
 			Vector3 _v = collider.size;

@@ -50,7 +50,7 @@ public class UXItem : MonoBehaviour {
 		// runs for new defaults.
 		if (ux != null) 
 		{
-			if(ux.anchor != UXAnchor.C)
+			if(ux.anchor != UXAnchorType.CENTER)
 				parent = UXEditorManager.Instance.m_Anchor[(int)ux.anchor].transform;
 		}
 
