@@ -214,10 +214,11 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 			name = array3 [array3.Length - 1];
 
             // Any material whose name contains "shadow" uses the shared shadow.png from the
-            // resource folder. The extension is still taken from the original texture name.
+            // resource folder, which CreateTexture puts in front of the name. The extension is
+            // still taken from the original texture name.
             if (aiMaterial.MaterialName.Contains("shadow"))
             {
-                string shadowPath = KSMain.Instance.s_Path_Scene_Resource;
+                string shadowPath = string.Empty;
                 shadowPath += "shadow";
                 shadowPath += ".png";
                 name = shadowPath;
@@ -226,7 +227,8 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
             KSUtilAPI.Log("KSFBXLoader CacheMaterials 01" + name);
 
 			// A texture already in the cache, or an empty name, goes to the lookup branch below.
-			// There the material comes from KSTextureSystem by name and may be null.
+			// There the material comes from KSTextureSystem by name; a material without a texture
+			// gets a new one, so every material keeps its index in m_ListMaterialCache.
 			if((string.IsNullOrEmpty(name) == false) && (m_DictTextureCache.ContainsKey(name) == false)) {
 
                 string key = name;
@@ -274,6 +276,8 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 			{
                 string key = name;
                 newMaterial = KSTextureSystem.Instance.GetMaterial(key);
+                if(newMaterial == null)
+                    newMaterial = new Material(Shader.Find("Diffuse"));
 			}
 
             // Set Material

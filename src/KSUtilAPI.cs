@@ -102,10 +102,11 @@ public static class KSUtilAPI {
     // Debug.Log Control
     public static void Log(System.Object message) {
 
-        // Nothing is printed here even in debug mode. Only LogError writes to the console.
+        // Prints only in debug mode (setDebugMode). LogError always writes to the console.
         if(!s_bShowDebugMode) {
             return;
         }
+        Debug.Log(message);
     }
 
     // Debug.Log Control

@@ -1,0 +1,58 @@
+using System.Linq;
+using Xunit;
+
+public class MessageQueueTests
+{
+    [Fact]
+    public void StartReportsLoadStart()
+    {
+        using (Viewer v = new Viewer())
+            Assert.Equal(new[] { "callback_OnLoadStart(\"\")" }, v.Calls);
+    }
+
+    [Fact]
+    public void MessageWaitsUntilCheckMessageLetsItThrough()
+    {
+        using (Viewer v = new Viewer())
+        {
+            v.Send("getCurrentMapId {}");
+            Assert.DoesNotContain(v.Calls, c => c.StartsWith("callback_getCurrentMapId"));
+            v.Open();
+            Assert.Equal("callback_getCurrentMapId(\"1F\")", v.Calls.Last());
+        }
+    }
+
+    [Fact]
+    public void MessagesOfOneTypeRunTogetherInTheOrderSent()
+    {
+        using (Viewer v = new Viewer())
+        {
+            KSAndroidPluginManager manager = KSAndroidPluginManager.GetInstance();
+            manager.SendMapViewerMessageType("setUXText");
+            manager.SendMapViewerMessage("{\"Param1\":\"a\",\"Param2\":\"1\"}");
+            manager.SendMapViewerMessageType("setProjectId");
+            manager.SendMapViewerMessage("{\"Param1\":\"first\"}");
+            manager.SendMapViewerMessageType("setProjectId");
+            manager.SendMapViewerMessage("{\"Param1\":\"second\"}");
+            v.Send("frames 1");
+            // setUXText waits for a UX; both setProjectId messages ran in one batch, oldest first.
+            Assert.Equal("second", manager.m_messageExt.Param1);
+        }
+    }
+}
+
+public class PathWorkSpaceTests
+{
+    [Fact]
+    public void FindsSceneAndUXByBareFileName()
+    {
+        PathWorkSpace ws = new PathWorkSpace();
+        ws.ListScenePath.Add("Scenes/B1/B1.nsf");
+        ws.ListScenePath.Add("Scenes/1F/1F.nsf");
+        ws.ListUXPath.Add("UX/main.uxf");
+        Assert.Equal("Scenes/1F/1F.nsf", ws.FindPathScene("1F"));
+        Assert.Equal("UX/main.uxf", ws.FindUX("main"));
+        Assert.Equal(string.Empty, ws.FindPathScene("1f"));
+        Assert.Equal(string.Empty, ws.FindUX("UX/main"));
+    }
+}
