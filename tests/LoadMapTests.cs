@@ -1,0 +1,100 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LoadMapTests
+{
+    [Fact]
+    public void LoadMapWaitsForTheMapPathAndTheAppFiles()
+    {
+        using (Viewer v = new Viewer())
+        {
+            v.Send("loadMap {\"Param1\":\"1F\",\"Param2\":\"0\"}");
+            Assert.DoesNotContain("callback_loadMap(\"1\", \"1\")", v.Calls);
+            v.Open(load: false);
+            Assert.Equal("callback_loadMap(\"1\", \"1\")", v.Calls.Last());
+        }
+    }
+
+    [Fact]
+    public void LoadMapReadsTheModelsAndTablesThenReports()
+    {
+        using (Viewer v = new Viewer().Open())
+        {
+            GameObject shop = GameObject.Find("shop"), floor = GameObject.Find("floor");
+            Assert.Equal(new Vector3(20, 5, 20), shop.transform.position);
+            Assert.NotNull(shop.GetComponent<BoxCollider>());
+            Assert.Null(floor.GetComponent<BoxCollider>());
+            MeshFilter mesh = shop.GetComponentsInChildren<MeshFilter>().Single();
+            Assert.Equal(24, mesh.sharedMesh.vertexCount);
+            Assert.Equal(8, mesh.GetComponent<Renderer>().sharedMaterial.mainTexture.width);
+            Assert.Equal(KSModel.eModelType.building, shop.GetComponent<KSModel>().eType);
+            Assert.False(GameObject.Find("shop_open") != null);
+            Assert.Equal(new Vector3(10, 0, 10), shop.GetComponent<BoxCollider>().bounds.min);
+            Assert.Equal(new Vector3(30, 10, 30), shop.GetComponent<BoxCollider>().bounds.max);
+            // BuildBound runs before the scene's pose is applied: the world bounds hold the models as loaded.
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), KSMain.Instance.GetWorldBound().max);
+            Assert.True(KSSingleton<KSPOIIcon>.Instance.IsBuild() && KSSingleton<KSBeaconIcon>.Instance.IsBuild());
+            Assert.Equal(4, KSSingleton<KSTablePOI>.Instance.TablePOIInfo.GetCount());
+            Assert.Equal(new[] { "callback_OnLoadStart(\"\")", "callback_loadMap(\"1\", \"1\")" }, v.Calls);
+            v.Send("getCurrentMapId {}");
+            Assert.Equal("callback_getCurrentMapId(\"1F\")", v.Calls.Last());
+        }
+    }
+
+    [Fact]
+    public void UnknownMapIsLoggedWithoutCallbackAndLaterCommandsRun()
+    {
+        using (Viewer v = new Viewer().Open())
+        {
+            v.Send("loadMap {\"Param1\":\"B9\",\"Param2\":\"0\"}");
+            Assert.Contains("not add map :B9", v.Log);
+            Assert.Single(v.Calls, "callback_loadMap(\"1\", \"1\")");
+            v.Send("loadMap {\"Param1\":\"1F\",\"Param2\":\"0\"}");
+            Assert.Equal(2, v.Calls.Count(c => c == "callback_loadMap(\"1\", \"1\")"));
+        }
+    }
+
+    /// <summary>A copy of the test map whose shop model is changed by edit.</summary>
+    static string MapWithShop(string name, System.Func<string, string> edit)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "mapviewer-" + name);
+        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        foreach (string file in Directory.GetFiles(Viewer.MapDir, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(dir, Path.GetRelativePath(Viewer.MapDir, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+        string shop = Path.Combine(dir, "Scenes/1F/Resource/shop.fbx");
+        File.WriteAllText(shop, edit(File.ReadAllText(shop)));
+        return dir + "/";
+    }
+
+    static Material ShopMaterial()
+    {
+        return GameObject.Find("shop").GetComponentsInChildren<Renderer>().Single().sharedMaterial;
+    }
+
+    [Fact]
+    public void ShadowMaterialLoadsShadowPngFromTheSceneResourceFolder()
+    {
+        string map = MapWithShop("shadow", fbx => fbx.Replace("shop_mat", "shop_shadow"));
+        File.Copy(map + "Scenes/1F/Resource/shop_open.png", map + "Scenes/1F/Resource/shadow.png");
+        using (Viewer v = new Viewer().Open(map))
+            Assert.Equal(8, ShopMaterial().mainTexture.width);
+    }
+
+    [Fact]
+    public void MaterialWithoutTextureKeepsItsIndex()
+    {
+        string map = MapWithShop("plain", fbx => fbx.Replace("C: \"OP\", 1000005, 1000003, \"DiffuseColor\"", ""));
+        using (Viewer v = new Viewer().Open(map))
+        {
+            Assert.Contains("callback_loadMap(\"1\", \"1\")", v.Calls);
+            Assert.Equal("shop_mat", ShopMaterial().name);
+            Assert.Null(ShopMaterial().mainTexture);
+        }
+    }
+}
