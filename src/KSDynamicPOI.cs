@@ -647,8 +647,10 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 			// the new quad.
 			mesh.RecalculateBounds();
 			
+			// Removed at once: a deferred Destroy would leave the old collider in place for the rest
+			// of the frame, so a second anchor change in the same frame would keep a stale one.
 			BoxCollider collider = obj.GetComponent<BoxCollider>();
-			UnityEngine.Object.Destroy(collider);
+			UnityEngine.Object.DestroyImmediate(collider);
 			
 			collider = obj.AddComponent<BoxCollider>();
 			Vector3 _v = collider.size;

@@ -41,7 +41,13 @@ public class KSMyIcon : MonoBehaviour {
         Material oMaterial = KSTextureSystem.Instance.GetMaterial(texName);
         if (oMaterial == null)
         {
+            // A texture that does not load leaves nothing registered or built.
             Texture2D oTexture = hDynamicPOI.CreateTexture(texName);
+            if (oTexture == null)
+            {
+                KSUtilAPI.LogError("error CreateMyIconImage texture : " + texName);
+                return;
+            }
             oMaterial = new Material(Shader.Find("Unlit/Transparent_Depth1"));
             oMaterial.name = "mat_myicon";
             oMaterial.SetColor("_Color", new Color(1, 1, 1));
