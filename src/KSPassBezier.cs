@@ -35,9 +35,6 @@ public class KSPassBezier
     public void Interpolate(List<Vector3> segmentPoints, float scale)
     {
         controlPoints.Clear();
-        if (segmentPoints.Count < 2)
-            return;
-
         int last = segmentPoints.Count - 1;
         controlPoints.Add(segmentPoints[0]);
         controlPoints.Add(segmentPoints[0] + (segmentPoints[1] - segmentPoints[0]) * scale);
