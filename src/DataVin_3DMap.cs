@@ -676,11 +676,9 @@ public class KSTableTopoligy : KSSingleton<KSTableTopoligy>
 		System.IO.StreamWriter sw = new System.IO.StreamWriter(file, System.Text.Encoding.UTF8);
 
 		serializer.Serialize(sw, m_MultiLayeredGraph, xmlNameSpace);
-		// Closing the stream under the writer before the writer is disposed relies on Serialize
-		// having flushed already. Reorder with care.
+		sw.Dispose();
 		file.Close();
 		file.Dispose();
-		sw.Dispose();
 
 		// Second pass over the text file. It removes the xmlns="" attributes the serializer wrote
 		// on elements that have no namespace.

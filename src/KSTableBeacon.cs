@@ -148,8 +148,8 @@ public class KSTableBeacon : KSSingleton<KSTableBeacon>
         StreamWriter r = new StreamWriter(sr, Encoding.UTF8);
 
         serializer.Serialize(r, TableBeanconInfo);
+        r.Dispose();
         sr.Close();
         sr.Dispose();
-        r.Dispose();
     }
 }

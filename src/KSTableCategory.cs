@@ -106,11 +106,9 @@ public  class KSTableCategory : KSSingleton<KSTableCategory>
         FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
         ser.Serialize(writer, TableCategoryInfo);
-        // The file stream is closed before the writer is disposed, so buffered output the writer
-        // has not flushed may not reach the file.
+        writer.Dispose();
         fs.Close();
         fs.Dispose();
-        writer.Dispose();
     }
 
     //---------------------------------------------------------------------

@@ -313,9 +313,9 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
         FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
         ser.Serialize(writer, TablePOIInfo);
+        writer.Dispose();
         fs.Close();
         fs.Dispose();
-        writer.Dispose();
     }
     //---------------------------------------------------------------------
     float GetU(float u)

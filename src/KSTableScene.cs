@@ -251,15 +251,15 @@ public class KSTableSceneInfo : KSSingleton<KSTableSceneInfo>
     public void Save(string filename)
     {
         XmlSerializer ser = new XmlSerializer(typeof(KSSceneInfo));
-        // Unlike the other tables, this one saves to pathForDocumentsFile(filename), while Load
-        // reads filename as given.
+        // Unlike the other tables, this one saves to pathForDocumentsFile(filename), the path Load
+        // reads from.
         string file = KSFileUtilAPI.pathForDocumentsFile(filename);
         FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
         ser.Serialize(writer, SceneInfo);
+        writer.Dispose();
         fs.Close();
         fs.Dispose();
-        writer.Dispose();
     }
 
     //-------------------------------------------------------------------
