@@ -837,9 +837,7 @@ public class KSAndroidPluginManager : MonoBehaviour
 		}else
 		if(Msg.messageType.Equals("showMapUI"))
 		{
-			// This reads m_messageExt left over from the last message that deserialized one. It
-			// does not parse its own message, so its parameters come from whatever command came
-			// before it.
+			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			int nshow = System.Convert.ToInt32(m_messageExt.Param1);
 			try
 			{
@@ -854,8 +852,7 @@ public class KSAndroidPluginManager : MonoBehaviour
 		}else
 		if(Msg.messageType.Equals("setShowUX"))
 		{
-			// Like showMapUI, this takes name and flag from the previously parsed m_messageExt and
-			// does not parse its own message.
+			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			string name = m_messageExt.Param1;
 			int nshow = System.Convert.ToInt32(m_messageExt.Param2);
 			
