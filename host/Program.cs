@@ -130,6 +130,7 @@ public static class MapViewerHost
         GameObject scrollView = UIChild("ScrollView", list);
         listControl.m_ScrollView = scrollView.AddComponent<UIPanel>();
         listControl.m_RootGrid = UIChild("Grid", scrollView).AddComponent<UIGrid>();
+        listControl.m_RootGrid.arrangement = UIGrid.Arrangement.Vertical;
         Resources.Register("Prefabs/ListControl", list);
 
         GameObject item = Prefab("ListControlItem", 5);
@@ -153,7 +154,7 @@ public static class MapViewerHost
         GameObject button = parent == null ? Prefab("Button2D", 5) : UIChild("Button2D", parent);
         button.AddComponent<UITexture>();
         button.AddComponent<BoxCollider>();
-        button.AddComponent<UIToggle>();
+        button.AddComponent<UIToggle>().enabled = false;
         KJButton kj = button.AddComponent<KJButton>();
         kj.m_Label = UIChild("Label", button).AddComponent<UILabel>();
         return button;
