@@ -153,6 +153,20 @@ public class CameraTouchTests
     }
 
     [Fact]
+    public void TouchesOnAShownUXRectDoNotReachTheMap()
+    {
+        using (Viewer v = Opened())
+        {
+            v.Send("loadUX {\"Param1\":\"main\"}", "showUXById {\"Param1\":\"1\",\"Param2\":\"fr_panel\"}");
+            Tap(v, new Vector3(360, 640, 0));
+            Assert.Empty(TouchFlags(v));
+            v.Send("showUXById {\"Param1\":\"0\",\"Param2\":\"fr_panel\"}");
+            Tap(v, new Vector3(360, 640, 0));
+            Assert.NotEmpty(TouchFlags(v));
+        }
+    }
+
+    [Fact]
     public void BackKeyAndDebugMode()
     {
         using (Viewer v = new Viewer())
