@@ -179,85 +179,29 @@ public class aiMaterial
     public aiColor4D Diffuse { get; internal set; }
 }
 
-public class aiMaterialVector
+/// <summary>
+/// The binding's lists: a count and an indexer over what the import copied out.
+/// </summary>
+public class aiVectorOf<T>
 {
-    private readonly List<aiMaterial> items;
+    private readonly List<T> items;
 
-    internal aiMaterialVector(List<aiMaterial> items)
+    internal aiVectorOf(List<T> items)
     {
         this.items = items;
     }
 
     public int Count => items.Count;
 
-    public aiMaterial this[int index] => items[index];
+    public T this[int index] => items[index];
 }
 
-public class aiMeshVector
-{
-    private readonly List<aiMesh> items;
-
-    internal aiMeshVector(List<aiMesh> items)
-    {
-        this.items = items;
-    }
-
-    public int Count => items.Count;
-
-    public aiMesh this[int index] => items[index];
-}
-
-public class aiNodeVector
-{
-    private readonly List<aiNode> items;
-
-    internal aiNodeVector(List<aiNode> items)
-    {
-        this.items = items;
-    }
-
-    public aiNode this[int index] => items[index];
-}
-
-public class UintVector
-{
-    private readonly List<uint> items;
-
-    internal UintVector(List<uint> items)
-    {
-        this.items = items;
-    }
-
-    public int Count => items.Count;
-
-    public uint this[int index] => items[index];
-}
-
-public class aiVector3DVector
-{
-    private readonly List<aiVector3D> items;
-
-    internal aiVector3DVector(List<aiVector3D> items)
-    {
-        this.items = items;
-    }
-
-    public int Count => items.Count;
-
-    public aiVector3D this[int index] => items[index];
-}
-
-public class aiVector3DVectorVector
-{
-    private readonly List<aiVector3DVector> items;
-
-    internal aiVector3DVectorVector(List<aiVector3DVector> items)
-    {
-        this.items = items;
-    }
-
-    public aiVector3DVector this[int index] => items[index];
-}
+public class aiMaterialVector : aiVectorOf<aiMaterial> { internal aiMaterialVector(List<aiMaterial> items) : base(items) { } }
+public class aiMeshVector : aiVectorOf<aiMesh> { internal aiMeshVector(List<aiMesh> items) : base(items) { } }
+public class aiNodeVector : aiVectorOf<aiNode> { internal aiNodeVector(List<aiNode> items) : base(items) { } }
+public class UintVector : aiVectorOf<uint> { internal UintVector(List<uint> items) : base(items) { } }
+public class aiVector3DVector : aiVectorOf<aiVector3D> { internal aiVector3DVector(List<aiVector3D> items) : base(items) { } }
+public class aiVector3DVectorVector : aiVectorOf<aiVector3DVector> { internal aiVector3DVectorVector(List<aiVector3DVector> items) : base(items) { } }
 
 public class Importer
 {

@@ -112,7 +112,6 @@ namespace UnityEngine
             if (!was && activeInHierarchy) Engine.Activate(this);
             else if (was && !activeInHierarchy) Engine.Deactivate(this);
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -148,7 +147,6 @@ namespace UnityEngine
             list.AddRange(t.gameObject.GetComponents<T>());
             foreach (Transform child in t.m_Children) Collect(child, includeInactive, list);
         }
-        public T GetComponentInChildren<T>() { T[] all = GetComponentsInChildren<T>(); return all.Length > 0 ? all[0] : default(T); }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -198,7 +196,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
@@ -238,7 +235,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogError(e); }
             return co;
         }
-        public void StopAllCoroutines() { Engine.s_Coroutines.RemoveAll(c => c.m_Owner == this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -252,8 +248,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -277,12 +271,11 @@ namespace UnityEngine
         }
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -315,14 +308,11 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
     }
 
     // ---------------------------------------------------------------- meshes, materials, textures
@@ -355,8 +345,6 @@ namespace UnityEngine
             foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals() { }
-        public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_UV = new Vector2[0]; m_Triangles = new int[0]; RecalculateBounds(); }
         internal override Object Clone()
         {
             Mesh m = (Mesh)MemberwiseClone();
@@ -487,7 +475,6 @@ namespace UnityEngine
         public TextAnchor anchor { get; set; }
         public Color color { get; set; } = Color.white;
         public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
     }
 
     // ---------------------------------------------------------------- colliders and ray casts
@@ -544,20 +531,13 @@ namespace UnityEngine
                 {
                     if (!box.enabled) continue;
                     Matrix4x4 toLocal = go.transform.worldToLocalMatrix;
-                    Vector3 o = toLocal.MultiplyPoint3x4(ray.origin), d = toLocal.MultiplyVector(ray.direction);
-                    Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
-                    float tEnter = 0f, tExit = float.PositiveInfinity;
-                    bool miss = false;
-                    for (int a = 0; a < 3 && !miss; a++)
-                    {
-                        if (Mathf.Abs(d[a]) < 1e-12f) { miss = o[a] < min[a] || o[a] > max[a]; continue; }
-                        float t1 = (min[a] - o[a]) / d[a], t2 = (max[a] - o[a]) / d[a];
-                        tEnter = Mathf.Max(tEnter, Mathf.Min(t1, t2));
-                        tExit = Mathf.Min(tExit, Mathf.Max(t1, t2));
-                        miss = tEnter > tExit;
-                    }
-                    if (miss || tEnter > maxDistance) continue;
-                    hits.Add(new RaycastHit { distance = tEnter, point = ray.GetPoint(tEnter), collider = box, normal = -ray.direction });
+                    Ray local = new Ray(toLocal.MultiplyPoint3x4(ray.origin), toLocal.MultiplyVector(ray.direction));
+                    float enter;
+                    if (!new Bounds(box.center, box.size).IntersectRay(local, out enter)) continue;
+                    Vector3 point = go.transform.TransformPoint(local.GetPoint(enter));
+                    float tEnter = Vector3.Distance(ray.origin, point);
+                    if (tEnter > maxDistance) continue;
+                    hits.Add(new RaycastHit { distance = tEnter, point = point, collider = box, normal = -ray.direction });
                 }
             }
             return hits.ToArray();
@@ -670,7 +650,6 @@ namespace UnityEngine
         public static float deltaTime { get { return 1f / 60f; } }
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad { get { return time; } }
-        public static int frameCount { get; internal set; }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -701,7 +680,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Error.WriteLine("WARNING " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("ERROR " + message); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
@@ -716,7 +694,6 @@ namespace UnityEngine
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Color(Color c) { }
     }
     public static class GUI
     {
@@ -886,7 +863,6 @@ namespace UnityEngine
         /// <summary>One frame: Start where due, Update, LateUpdate, coroutines, OnPostRender on cameras, deferred Destroy.</summary>
         public static void RunFrame()
         {
-            Time.frameCount++;
             Time.time += Time.deltaTime;
             MonoBehaviour[] live = s_Scene.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToArray();
             foreach (MonoBehaviour mb in live)
@@ -918,7 +894,6 @@ namespace UnityEngine
             s_DestroyLater.Clear();
             Input.EndFrame();
             Time.time = 0f;
-            Time.frameCount = 0;
         }
     }
 }

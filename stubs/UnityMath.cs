@@ -10,7 +10,6 @@ namespace UnityEngine
         public const float PI = MathF.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public const float Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
         public static float Atan(float f) => MathF.Atan(f);
-        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Ceil(float f) => MathF.Ceiling(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static float Sin(float f) => MathF.Sin(f);
@@ -25,12 +24,7 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
-        public static float Round(float f) => MathF.Round(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     }
 
     public struct Vector2
@@ -67,7 +61,6 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
@@ -94,8 +87,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
-        public static Vector3 Project(Vector3 v, Vector3 n) { float s = n.sqrMagnitude; return s < Mathf.Epsilon ? zero : n * (Dot(v, n) / s); }
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -134,26 +125,6 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
-                if (n == 0) return Vector3.zero;
-                double X = x / n, Y = y / n, Z = z / n, W = w / n;
-                double m10 = 2 * (X * Y + W * Z), m11 = 1 - 2 * (X * X + Z * Z), m12 = 2 * (Y * Z - W * X);
-                double cx = Math.Sqrt(m10 * m10 + m11 * m11), ex = Math.Atan2(-m12, cx), ey, ez = 0;
-                if (cx > 1e-6) { ey = Math.Atan2(2 * (X * Z + W * Y), 1 - 2 * (X * X + Y * Y)); ez = Math.Atan2(m10, m11); }
-                else ey = Math.Atan2(-2 * (X * Z - W * Y), 1 - 2 * (Y * Y + Z * Z)); // gimbal lock: put all yaw/roll into y
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-            }
-        }
-        static float Wrap(double rad)
-        {
-            float d = (float)(rad * (180.0 / Math.PI) % 360.0);
-            if (d < 0) d += 360f;
-            return d >= 360f ? d - 360f : d;
-        }
 
         // Quaternion of an orthonormal rotation matrix given by its rows.
         internal static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22)
@@ -233,9 +204,6 @@ namespace UnityEngine
         public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 
-        public Vector4 GetColumn(int c) { float[] a = ToArray(); return new Vector4(a[c], a[4 + c], a[8 + c], a[12 + c]); }
-        public Vector4 GetRow(int r) { float[] a = ToArray(); return new Vector4(a[4 * r], a[4 * r + 1], a[4 * r + 2], a[4 * r + 3]); }
-        public void SetColumn(int c, Vector4 v) { float[] a = ToArray(); a[c] = v.x; a[4 + c] = v.y; a[8 + c] = v.z; a[12 + c] = v.w; this = FromArray(a); }
 
         public static Matrix4x4 operator *(Matrix4x4 l, Matrix4x4 r)
         {
@@ -249,7 +217,6 @@ namespace UnityEngine
             m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w, m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
             m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w, m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
         public Vector3 MultiplyPoint3x4(Vector3 p) => MultiplyVector(p) + new Vector3(m03, m13, m23);
-        public Vector3 MultiplyPoint(Vector3 p) => (Vector3)(this * new Vector4(p.x, p.y, p.z, 1)) / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 
@@ -264,22 +231,7 @@ namespace UnityEngine
                 m33 = 1
             };
         }
-        // OpenGL-style projections (view space looks down -z; clip z in [-1, 1]).
-        public static Matrix4x4 Perspective(float fov, float aspect, float near, float far)
-        {
-            float f = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
-            return new Matrix4x4 { m00 = f / aspect, m11 = f, m22 = (far + near) / (near - far), m23 = 2 * far * near / (near - far), m32 = -1 };
-        }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float near, float far) => new Matrix4x4
-        {
-            m00 = 2 / (right - left), m03 = -(right + left) / (right - left), m11 = 2 / (top - bottom), m13 = -(top + bottom) / (top - bottom),
-            m22 = -2 / (far - near), m23 = -(far + near) / (far - near), m33 = 1
-        };
 
-        public Matrix4x4 transpose
-        {
-            get { float[] a = ToArray(), o = new float[16]; for (int i = 0; i < 16; i++) o[i] = a[(i % 4) * 4 + i / 4]; return FromArray(o); }
-        }
         // General inverse (Gauss-Jordan with partial pivoting); zero for a singular matrix.
         public Matrix4x4 inverse
         {
@@ -302,15 +254,6 @@ namespace UnityEngine
                 return FromArray(o);
             }
         }
-        public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude); // positive column lengths
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 s = lossyScale;
-                return Quaternion.FromMatrix(m00 / s.x, m01 / s.y, m02 / s.z, m10 / s.x, m11 / s.y, m12 / s.z, m20 / s.x, m21 / s.y, m22 / s.z).normalized;
-            }
-        }
     }
 
     public struct Color : IEquatable<Color>
@@ -322,7 +265,6 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
         public static Color blue => new Color(0, 0, 1);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color clear => new Color(0, 0, 0, 0);
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
@@ -373,7 +315,7 @@ namespace UnityEngine
         public bool Raycast(Ray ray, out float enter)
         {
             float vd = Vector3.Dot(ray.direction, normal);
-            if (Mathf.Approximately(vd, 0f)) { enter = 0f; return false; }
+            if (MathF.Abs(vd) < 1e-6f) { enter = 0f; return false; }
             enter = -GetDistanceToPoint(ray.origin) / vd;
             return enter > 0f;
         }
