@@ -227,17 +227,8 @@ public class Importer
         {
             NativeScene scene = Marshal.PtrToStructure<NativeScene>(scenePtr);
 
-            List<aiMaterial> materials = new List<aiMaterial>();
-            for (int i = 0; i < scene.mNumMaterials; i++)
-            {
-                materials.Add(ReadMaterial(Marshal.ReadIntPtr(scene.mMaterials, i * IntPtr.Size)));
-            }
-
-            List<aiMesh> meshes = new List<aiMesh>();
-            for (int i = 0; i < scene.mNumMeshes; i++)
-            {
-                meshes.Add(ReadMesh(Marshal.ReadIntPtr(scene.mMeshes, i * IntPtr.Size)));
-            }
+            List<aiMaterial> materials = ReadEach(scene.mMaterials, scene.mNumMaterials, ReadMaterial);
+            List<aiMesh> meshes = ReadEach(scene.mMeshes, scene.mNumMeshes, ReadMesh);
 
             return new aiScene(new aiMaterialVector(materials), new aiMeshVector(meshes), ReadNode(scene.mRootNode));
         }
@@ -345,15 +336,22 @@ public class Importer
         return mesh;
     }
 
+    // Reads each entry of a native array of pointers.
+    private static List<T> ReadEach<T>(IntPtr array, uint count, Func<IntPtr, T> read)
+    {
+        List<T> items = new List<T>();
+        for (int i = 0; i < count; i++)
+        {
+            items.Add(read(Marshal.ReadIntPtr(array, i * IntPtr.Size)));
+        }
+        return items;
+    }
+
     private static aiNode ReadNode(IntPtr nodePtr)
     {
         NativeNode native = Marshal.PtrToStructure<NativeNode>(nodePtr);
 
-        List<aiNode> children = new List<aiNode>();
-        for (int i = 0; i < native.mNumChildren; i++)
-        {
-            children.Add(ReadNode(Marshal.ReadIntPtr(native.mChildren, i * IntPtr.Size)));
-        }
+        List<aiNode> children = ReadEach(native.mChildren, native.mNumChildren, ReadNode);
 
         List<uint> meshIndices = new List<uint>();
         for (int i = 0; i < native.mNumMeshes; i++)
