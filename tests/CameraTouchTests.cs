@@ -51,7 +51,8 @@ public class CameraTouchTests
     {
         using (Viewer v = new Viewer().Open())
         {
-            v.Send(Init, "setCameraAngle {\"Param1\":\"20\"}", "setCameraRotation {\"Param1\":\"90\"}", "setCameraZoom {\"Param1\":\"800\"}",
+            // The first setInitCameraParam sets the pose once; a second one changes nothing.
+            v.Send(Init, Init.Replace("45", "10").Replace("300", "900"), "setCameraAngle {\"Param1\":\"20\"}", "setCameraRotation {\"Param1\":\"90\"}", "setCameraZoom {\"Param1\":\"800\"}",
                    "moveMap {\"Param1\":\"10\",\"Param2\":\"0\",\"Param3\":\"-10\"}", "initializeMap {}");
             Assert.Equal("callback_initializeMap(\"1\", \"1\")", v.Calls.Last());
             Assert.Equal(new[] { 45f, 0f, 300f }, new[] { Control.GetPitchValue(), Control.GetYawValue(), Control.GetCameraZoom() });
