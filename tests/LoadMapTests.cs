@@ -57,19 +57,12 @@ public class LoadMapTests
     }
 
     /// <summary>A copy of the test map whose shop model is changed by edit.</summary>
-    static string MapWithShop(string name, System.Func<string, string> edit)
+    static string MapWithShop(System.Func<string, string> edit)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "mapviewer-" + name);
-        if (Directory.Exists(dir)) Directory.Delete(dir, true);
-        foreach (string file in Directory.GetFiles(Viewer.MapDir, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(dir, Path.GetRelativePath(Viewer.MapDir, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        string shop = Path.Combine(dir, "Scenes/1F/Resource/shop.fbx");
+        string dir = Viewer.CopyMap();
+        string shop = dir + "Scenes/1F/Resource/shop.fbx";
         File.WriteAllText(shop, edit(File.ReadAllText(shop)));
-        return dir + "/";
+        return dir;
     }
 
     static Material ShopMaterial()
@@ -80,7 +73,7 @@ public class LoadMapTests
     [Fact]
     public void ShadowMaterialLoadsShadowPngFromTheSceneResourceFolder()
     {
-        string map = MapWithShop("shadow", fbx => fbx.Replace("shop_mat", "shop_shadow"));
+        string map = MapWithShop(fbx => fbx.Replace("shop_mat", "shop_shadow"));
         File.Copy(map + "Scenes/1F/Resource/shop_open.png", map + "Scenes/1F/Resource/shadow.png");
         using (Viewer v = new Viewer().Open(map))
             Assert.Equal(8, ShopMaterial().mainTexture.width);
@@ -89,7 +82,7 @@ public class LoadMapTests
     [Fact]
     public void MaterialWithoutTextureKeepsItsIndex()
     {
-        string map = MapWithShop("plain", fbx => fbx.Replace("C: \"OP\", 1000005, 1000003, \"DiffuseColor\"", ""));
+        string map = MapWithShop(fbx => fbx.Replace("C: \"OP\", 1000005, 1000003, \"DiffuseColor\"", ""));
         using (Viewer v = new Viewer().Open(map))
         {
             Assert.Contains("callback_loadMap(\"1\", \"1\")", v.Calls);

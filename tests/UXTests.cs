@@ -24,13 +24,7 @@ public class UXTests
     /// <summary>A temporary copy of the tests' map whose UX/main.uxf is uxf.</summary>
     static string MapWith(string uxf)
     {
-        string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
-        foreach (string file in Directory.GetFiles(Viewer.MapDir, "*", SearchOption.AllDirectories))
-        {
-            string copy = dir + Path.GetRelativePath(Viewer.MapDir, file);
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string dir = Viewer.CopyMap();
         File.WriteAllText(dir + "UX/main.uxf", uxf);
         return dir;
     }

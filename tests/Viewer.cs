@@ -46,6 +46,19 @@ public sealed class Viewer : IDisposable
         throw new DirectoryNotFoundException("tests/data/map");
     }
 
+    /// <summary>A fresh temporary copy of the tests' map, for a test that changes a file of it.</summary>
+    public static string CopyMap()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
+        foreach (string file in Directory.GetFiles(MapDir, "*", SearchOption.AllDirectories))
+        {
+            string copy = dir + Path.GetRelativePath(MapDir, file);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        return dir;
+    }
+
     /// <summary>The calls the activity received, one a line.</summary>
     public string[] Calls { get { return m_Calls.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray(); } }
     public string Log { get { return m_Log.ToString(); } }
