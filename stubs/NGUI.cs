@@ -83,8 +83,8 @@ public class UIButtonMessage : MonoBehaviour
 
 /// <summary>
 /// Sits on a UI camera. Each frame it casts each new touch into the scene through its camera (on the layers
-/// the camera sees); the nearest collider's object gets OnPress(true), and the same object gets OnPress(false)
-/// when that finger lifts.
+/// the camera sees); of the colliders hit, the object whose widget has the highest depth gets OnPress(true),
+/// and the same object gets OnPress(false) when that finger lifts.
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -144,17 +144,40 @@ public class UICamera : MonoBehaviour
         }
     }
 
-    /// <summary>The object of the nearest collider under the screen point, or null.</summary>
+    /// <summary>
+    /// The object of the collider under the screen point whose widget has the highest depth (the nearest of equal
+    /// depths), or null.
+    /// </summary>
     static GameObject Raycast(Camera cam, Vector2 screenPos)
     {
         Ray ray = cam.ScreenPointToRay(new Vector3(screenPos.x, screenPos.y, 0f));
         RaycastHit[] hits = Physics.RaycastAll(ray, Mathf.Infinity, cam.cullingMask);
         if (hits == null || hits.Length == 0) return null;
         int best = 0;
+        int bestDepth = RaycastDepth(hits[0].transform);
         for (int i = 1; i < hits.Length; ++i)
-            if (hits[i].distance < hits[best].distance) best = i;
+        {
+            int depth = RaycastDepth(hits[i].transform);
+            if (depth > bestDepth || (depth == bestDepth && hits[i].distance < hits[best].distance))
+            {
+                best = i;
+                bestDepth = depth;
+            }
+        }
         Transform t = hits[best].transform;
         return t != null ? t.gameObject : null;
+    }
+
+    /// <summary>The depth of the object's widget; without one, the lowest depth of the widgets under it (0 if none).</summary>
+    static int RaycastDepth(Transform t)
+    {
+        if (t == null) return 0;
+        UIWidget widget = t.GetComponent<UIWidget>();
+        if (widget != null) return widget.depth;
+        UIWidget[] widgets = t.GetComponentsInChildren<UIWidget>();
+        int depth = widgets.Length > 0 ? widgets[0].depth : 0;
+        for (int i = 1; i < widgets.Length; ++i) depth = Mathf.Min(depth, widgets[i].depth);
+        return depth;
     }
 }
 

@@ -65,9 +65,9 @@ public class UXTests
         using (Viewer v = new Viewer())
         {
             v.Open();
-            v.Send(LoadUX, Show("1", "lb_title,bt_ok"), Show("1", "bt_ok"));
-            Assert.True(UX("lb_title").activeSelf && UX("bt_ok").activeSelf);
-            Assert.False(UX("fr_panel").activeSelf);
+            // The panel lies under the button, as in the README example.
+            v.Send(LoadUX, Show("1", "fr_panel,lb_title,bt_ok"), Show("1", "bt_ok"));
+            Assert.True(UX("fr_panel").activeSelf && UX("lb_title").activeSelf && UX("bt_ok").activeSelf);
             Rect rect = UXEditorManager.Instance.m_DictBoundRect["bt_ok"];
             Assert.Equal((280f, 160f), (rect.x, rect.width));
             Assert.True(rect.Contains(new Vector2(360, 1280 - 240)));
@@ -75,7 +75,7 @@ public class UXTests
             v.Send(Press, Release);
             // One press and one release, and the map under the button hears nothing.
             Assert.Equal(new[] { "onPressButton(\"bt_ok\")", "onReleaseButton(\"bt_ok\")" }, v.Calls.Skip(before));
-            v.Send(Show("0", "bt_ok"), Press, Release);
+            v.Send(Show("0", "fr_panel,bt_ok"), Press, Release);
             Assert.False(UX("bt_ok").activeSelf || UXEditorManager.Instance.m_DictBoundRect.ContainsKey("bt_ok"));
             Assert.Contains(v.Calls.Skip(before + 2), c => c.StartsWith("callback_onTouch("));
             Assert.DoesNotContain(v.Calls.Skip(before + 2), c => c.StartsWith("onPressButton"));
