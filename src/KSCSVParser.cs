@@ -37,8 +37,8 @@ public class KSCSVParser {
 	}
 	
 	/// <summary>
-	/// Reads fields from count onward until a second field holding a quote is seen; count is left
-	/// just past it.
+	/// Reads fields from count onward until a second quote is seen, in the same field as the first
+	/// or a later one; count is left just past that field.
 	/// </summary>
 	public void ParsingFloatArray(ref float[] refValue, string[] inputData, ref int count) {
 		int index = 0;
@@ -46,13 +46,13 @@ public class KSCSVParser {
 		do {
 			string sValue = inputData[count++];
 			if(sValue.Contains("\"")) { 
+				mark += sValue.Split('"').Length - 1;
 				sValue = sValue.Trim('"');
-				mark++;
 			}
 
 			
 			// With no closing quote the loop runs off the end of inputData or refValue and throws.
-			refValue[index++] = (float)System.Convert.ToDouble(sValue);
+			refValue[index++] = (float)System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 			if(mark==2) break;
 		} while(true);
 	}
@@ -63,8 +63,8 @@ public class KSCSVParser {
 		do {
 			string sValue = inputData[count++];
 			if(sValue.Contains("\"")) { 
+				mark += sValue.Split('"').Length - 1;
 				sValue = sValue.Trim('"');
-				mark++;
 			}
 			refValue[index++] = System.Convert.ToInt32(sValue);
 			if(mark==2) break;
@@ -78,8 +78,8 @@ public class KSCSVParser {
 			// An empty field ends the string list early, before the quote count is reached.
 			if(sValue.Length == 0) break;
 			if(sValue.Contains("\"")) {
+				mark += sValue.Split('"').Length - 1;
 				sValue = sValue.Trim('"');
-				mark++;
 			}
 			refValue.Add(sValue);
 			if(mark==2) break;
