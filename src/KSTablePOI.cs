@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -136,20 +137,22 @@ public class KSPOIInfo
     public float[] _uvList1;
 
     /// <summary>
-    /// Written as comma-separated floats, for example "0,0.703125". Reading requires _uvList1 to be
-    /// set, or the getter throws.
+    /// Written as comma-separated floats, for example "0,0.703125". With _uvList1 unset the getter
+    /// gives null, and no element is written.
     /// </summary>
     [XmlElement("POIUV1")]
     public string uvList1
     {
         get
         {
+            if (_uvList1 == null)
+                return null;
             string str = string.Empty;
 
             // A comma goes between values but not after the last one. An empty array gives "".
             for (int i = 0; i < _uvList1.Length; ++i)
             {
-                str += _uvList1[i];
+                str += _uvList1[i].ToString(CultureInfo.InvariantCulture);
                 if (i == _uvList1.Length - 1)
                     break;
                 str += ",";
@@ -165,7 +168,7 @@ public class KSPOIInfo
 
             for (int i = 0; i < strVecotr.Length; ++i)
             {
-                _uvList1[i] = (float)Convert.ToDouble(strVecotr[i]);
+                _uvList1[i] = (float)Convert.ToDouble(strVecotr[i], CultureInfo.InvariantCulture);
             }
         }
     }
@@ -176,14 +179,16 @@ public class KSPOIInfo
     [XmlElement("POIUV2")]
     public string uvList2
     {
-        // Same format and preconditions as uvList1, applied to _uvList2.
+        // Same format and null handling as uvList1, applied to _uvList2.
         get
         {
+            if (_uvList2 == null)
+                return null;
             string str = string.Empty;
 
             for (int i = 0; i < _uvList2.Length; ++i)
             {
-                str += _uvList2[i];
+                str += _uvList2[i].ToString(CultureInfo.InvariantCulture);
                 if (i == _uvList2.Length - 1)
                     break;
                 str += ",";
@@ -199,7 +204,7 @@ public class KSPOIInfo
 
             for (int i = 0; i < strVecotr.Length; ++i)
             {
-                _uvList2[i] = (float)Convert.ToDouble(strVecotr[i]);
+                _uvList2[i] = (float)Convert.ToDouble(strVecotr[i], CultureInfo.InvariantCulture);
             }
         }
     }
@@ -241,7 +246,7 @@ public class ArrayUV
 
             for (int i = 0; i < _posList.Length; ++i)
             {
-                str += _posList[i];
+                str += _posList[i].ToString(CultureInfo.InvariantCulture);
                 if (i == _posList.Length - 1)
                     break;
                 str += ",";
@@ -257,7 +262,7 @@ public class ArrayUV
 
             for (int i = 0; i < strVecotr.Length; ++i)
             {
-                _posList[i] = (float)Convert.ToDouble(strVecotr[i]);
+                _posList[i] = (float)Convert.ToDouble(strVecotr[i], CultureInfo.InvariantCulture);
             }
         }
     }
@@ -312,10 +317,16 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
         // Overwrites any existing file.
         FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
-        ser.Serialize(writer, TablePOIInfo);
-        writer.Dispose();
-        fs.Close();
-        fs.Dispose();
+        try
+        {
+            ser.Serialize(writer, TablePOIInfo);
+        }
+        finally
+        {
+            writer.Dispose();
+            fs.Close();
+            fs.Dispose();
+        }
     }
     //---------------------------------------------------------------------
     float GetU(float u)
@@ -375,10 +386,9 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            // ToString uses the current culture, so the setter parses these strings back under
-            // that same culture.
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            // Written with the invariant culture, as the setter parses them.
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             // Assigning through the string property fills _uvList1. The getter needs this before
             // Save.
             navi.uvList1 = uvl;
@@ -422,8 +432,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -466,8 +476,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -509,8 +519,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -552,8 +562,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -596,8 +606,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -639,8 +649,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -682,8 +692,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -725,8 +735,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -768,8 +778,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -811,8 +821,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
@@ -854,8 +864,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
             float uw = GetU(ut + utw);
             float vw = GetV(vt + vtw);
 
-            string uvl = u.ToString() + "," + v.ToString();
-            string uvw = uw.ToString() + "," + vw.ToString();
+            string uvl = u.ToString(CultureInfo.InvariantCulture) + "," + v.ToString(CultureInfo.InvariantCulture);
+            string uvw = uw.ToString(CultureInfo.InvariantCulture) + "," + vw.ToString(CultureInfo.InvariantCulture);
             navi.uvList1 = uvl;
             navi.uvList2 = uvw;
             navi.POIWidth = 10;
