@@ -345,40 +345,40 @@ public class Node
 	#endregion Point
 
 	/// <summary>
-	/// Namespace "" keeps these elements out of the document's default namespace. The serializer
-	/// then writes xmlns="" on them, and Save strips those attributes afterwards.
+	/// These elements are in the document's default namespace, so they are written with no prefix
+	/// and no xmlns="", and read back as written.
 	/// </summary>
-	[XmlElementAttribute("node_id", Namespace = "")]
+	[XmlElementAttribute("node_id", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int node_id = new ParameterValues_int();
 
-	[XmlElementAttribute("node_name", Namespace = "")]
+	[XmlElementAttribute("node_name", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_string node_name = new ParameterValues_string();
 
-	[XmlElementAttribute("node_type", Namespace = "")]
+	[XmlElementAttribute("node_type", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int node_type = new ParameterValues_int();
 
 	/// <summary>
 	/// Every node writes this fixed default unless a caller replaces it. BuildTest never sets it.
 	/// </summary>
-	[XmlElementAttribute("floor_move_list", Namespace = "")]
+	[XmlElementAttribute("floor_move_list", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public string floor_move_list = "{22}";
 
-	[XmlElementAttribute("angle", Namespace = "")]
+	[XmlElementAttribute("angle", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_double angle = new ParameterValues_double();
 
-	[XmlElementAttribute("xcoord", Namespace = "")]
+	[XmlElementAttribute("xcoord", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_double xcoord = new ParameterValues_double();
 
-	[XmlElementAttribute("ycoord", Namespace = "")]
+	[XmlElementAttribute("ycoord", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_double ycoord = new ParameterValues_double();
 
-	[XmlElementAttribute("zcoord", Namespace = "")]
+	[XmlElementAttribute("zcoord", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_double zcoord = new ParameterValues_double();
 
-	[XmlElementAttribute("link_cnt", Namespace = "")]
+	[XmlElementAttribute("link_cnt", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int link_cnt = new ParameterValues_int();
 
-	[XmlElementAttribute("adjacency_link", Namespace = "")]
+	[XmlElementAttribute("adjacency_link", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_string adjacency_link = new ParameterValues_string();
 }
 
@@ -396,15 +396,14 @@ public class Point
 	public string Pos
 	{
 		// This joins with commas and no spaces, for example {-4.29f, 0.46f, -1f} becomes
-		// "-4.29,0.46,-1". Each float is formatted with the current culture, so a culture whose
-		// decimal separator is a comma gives output that the setter cannot split back correctly.
+		// "-4.29,0.46,-1". Each float is formatted and parsed with the invariant culture.
 		get
 		{
 			string str = string.Empty;
 			// If _Pos is null, for example after Clear, this throws while serializing.
 			for (int i = 0; i < _Pos.Length; i++)
 			{
-				str += _Pos[i];
+				str += _Pos[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
 				if (i == _Pos.Length - 1)
 				{
 					continue;
@@ -419,9 +418,9 @@ public class Point
 			this._Pos = new float[str.Length];
 			for (int i = 0; i < str.Length; i++)
 			{
-				// Parsed with the current culture and narrowed to float, so values with more
-				// digits than float holds lose precision on the next save.
-				this._Pos[i] = (float)Convert.ToDouble(str[i]);
+				// Narrowed to float, so values with more digits than float holds lose precision
+				// on the next save.
+				this._Pos[i] = (float)Convert.ToDouble(str[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 	}
@@ -512,7 +511,7 @@ public class Transition
 
 /// <summary>
 /// One link between two nodes. The geometry is in curveProperty and the link data is in the
-/// unqualified parameter fields below.
+/// parameter fields below.
 /// </summary>
 [XmlTypeAttribute("Edge")]
 public class Edge
@@ -576,28 +575,28 @@ public class Edge
 	}
 	#endregion LineString
 
-	[XmlElementAttribute("link_id", Namespace = "")]
+	[XmlElementAttribute("link_id", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int link_id = new ParameterValues_int();
 
-	[XmlElementAttribute("link_name", Namespace = "")]
+	[XmlElementAttribute("link_name", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_string link_name = new ParameterValues_string();
 
-	[XmlElementAttribute("snode", Namespace = "")]
+	[XmlElementAttribute("snode", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int snode = new ParameterValues_int();
 
-	[XmlElementAttribute("enode", Namespace = "")]
+	[XmlElementAttribute("enode", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int enode = new ParameterValues_int();
 
-	[XmlElementAttribute("length", Namespace = "")]
+	[XmlElementAttribute("length", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int length = new ParameterValues_int();
 
-	[XmlElementAttribute("passable", Namespace = "")]
+	[XmlElementAttribute("passable", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int passable = new ParameterValues_int();
 
-	[XmlElementAttribute("restrict", Namespace = "")]
+	[XmlElementAttribute("restrict", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int restrict = new ParameterValues_int();
 
-	[XmlElementAttribute("move_time", Namespace = "")]
+	[XmlElementAttribute("move_time", Namespace = "http://www.tu-berlin.de/indoorGML/0.2.0")]
 	public ParameterValues_int move_time = new ParameterValues_int();
 }
 
@@ -620,7 +619,7 @@ public class LineString
 			// Throws if _posList is null.
 			for (int i = 0; i < _posList.Length; i++)
 			{
-				str += _posList[i];
+				str += _posList[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
 				if (i == _posList.Length - 1)
 				{
 					continue;
@@ -635,7 +634,7 @@ public class LineString
 			this._posList = new float[str.Length];
 			for (int i = 0; i < str.Length; i++)
 			{
-				this._posList[i] = (float)Convert.ToDouble(str[i]);
+				this._posList[i] = (float)Convert.ToDouble(str[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 	}
@@ -680,8 +679,8 @@ public class KSTableTopoligy : KSSingleton<KSTableTopoligy>
 		file.Close();
 		file.Dispose();
 
-		// Second pass over the text file. It removes the xmlns="" attributes the serializer wrote
-		// on elements that have no namespace.
+		// Second pass over the text file. It removes any xmlns="" attribute, which would put its
+		// element into the default namespace; the serializer writes none for this graph's elements.
 		string[] strLine = KSFileUtilAPI.readStringFromFileEX(filename);
 		for (int i = 0; i < strLine.Length; i++)
 		{
@@ -713,8 +712,8 @@ public class KSTableTopoligy : KSSingleton<KSTableTopoligy>
 		xmlns.AddNamespace("xlink", "http://www.w3.org/1999/xlink");
 		xmlns.AddNamespace("gml", "http://www.opengis.net/gml");
 		xmlns.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
-		// Maps the empty prefix to no namespace, which matches the elements that Save stripped of
-		// xmlns="".
+		// Maps the empty prefix to no namespace. A file's own xmlns declaration overrides this, as
+		// Save's files declare the default namespace on the root.
 		xmlns.AddNamespace("", "");
 		System.Xml.XmlParserContext context = new System.Xml.XmlParserContext(null, xmlns, null, System.Xml.XmlSpace.None);
 		System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(strLoad, System.Xml.XmlNodeType.Element, context);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -12,6 +13,21 @@ public class TableTests
         string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
         Directory.CreateDirectory(dir);
         return dir;
+    }
+
+    // Runs in a fresh viewer under a culture whose decimal separator is a comma, restoring the culture after.
+    static void UnderDecimalComma(System.Action run)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (new Viewer()) run();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     static string Xml(object o)
@@ -55,6 +71,24 @@ public class TableTests
     }
 
     [Fact]
+    public void PoiUvsSavedThenLoadedUnderADecimalCommaKeepTheirValues()
+    {
+        UnderDecimalComma(() =>
+        {
+            string dir = TempDir();
+            KSMain.Instance.s_Path_MapDataPath = dir;
+            KSTablePOI poi = KSTablePOI.Instance;
+            poi.BuildPOIInfo_Test();
+            float[][] before = poi.TablePOIInfo.KSPOIInfos.SelectMany(p => new[] { p._uvList1, p._uvList2 }).ToArray();
+            Assert.Equal(new[] { new[] { 0f, 0.703125f }, new[] { 0.1484375f, 1f } }, before.Take(2));
+            poi.Save(dir + "t.pof");
+            poi.Load("t.pof");
+
+            Assert.Equal(before, poi.TablePOIInfo.KSPOIInfos.SelectMany(p => new[] { p._uvList1, p._uvList2 }));
+        });
+    }
+
+    [Fact]
     public void TopologySaveWritesTheTestGraphWithoutEmptyNamespaces()
     {
         using (new Viewer())
@@ -87,10 +121,10 @@ public class TableTests
                 "<MultiLayeredGraph xmlns=\"http://www.tu-berlin.de/indoorGML/0.2.0\" version=\"3.5\"><gmlVersion>10</gmlVersion>" +
                 "<site id=\"43\" name=\"P0043\"><building id=\"1\" name=\"B01\"><X_floor number=\"1\" displayname=\"1F\">" +
                 "<state><State gml:id=\"S1\" serialid=\"1\"><topoNode><gml:Node gml:id=\"N1\" serialid=\"1\">" +
-                "<node_id type=\"int\" xmlns=\"\">1</node_id><node_name type=\"string\" xmlns=\"\">door</node_name><xcoord type=\"double\" xmlns=\"\">-20</xcoord>" +
+                "<node_id type=\"int\">1</node_id><node_name type=\"string\">door</node_name><xcoord type=\"double\">-20</xcoord>" +
                 "<gml:pointProperty><gml:Point><gml:Pos>-20,0,-20</gml:Pos></gml:Point></gml:pointProperty></gml:Node></topoNode></State></state>" +
                 "<transition><Transition gml:id=\"L1\" serialid=\"1\"><topoEdge><gml:Edge>" +
-                "<link_id type=\"int\" xmlns=\"\">7</link_id><snode type=\"int\" xmlns=\"\">1</snode><enode type=\"int\" xmlns=\"\">2</enode>" +
+                "<link_id type=\"int\">7</link_id><snode type=\"int\">1</snode><enode type=\"int\">2</enode>" +
                 "<gml:curveProperty><gml:LineString><gml:posList>-20,0,-20,-20,0,20</gml:posList></gml:LineString></gml:curveProperty>" +
                 "</gml:Edge></topoEdge></Transition></transition></X_floor></building></site></MultiLayeredGraph>");
             KSTableTopoligy topology = new KSTableTopoligy();
@@ -107,6 +141,27 @@ public class TableTests
             Assert.Equal(new[] { 7, 1, 2 }, new[] { edge.link_id.Value, edge.snode.Value, edge.enode.Value });
             Assert.Equal(new[] { -20f, 0f, -20f, -20f, 0f, 20f }, edge.GetChild_LineString(0)._posList);
         }
+    }
+
+    [Fact]
+    public void TopologySavedThenLoadedUnderADecimalCommaKeepsParametersAndCoordinates()
+    {
+        UnderDecimalComma(() =>
+        {
+            KSMain.Instance.s_Path_MapDataPath = TempDir();
+            KSTableTopoligy topology = new KSTableTopoligy();
+            topology.BuildTest();
+            topology.Save("t.xml");
+            topology.Load("t.xml");
+
+            X_floor floor = topology.m_MultiLayeredGraph.m_site.m_building.m_X_floor;
+            Node node = floor.GetChild_state(0).st.GetChild_Node(0);
+            Edge edge = floor.GetChild_transition(0).tr.GetChild_Edge(0);
+            Assert.Equal(new object[] { 2365, "node2365", -8.63, "292, 2116", 292, 2367, 1 },
+                         new object[] { node.node_id.Value, node.node_name.Value, node.xcoord.Value, node.adjacency_link.Value, edge.link_id.Value, edge.enode.Value, edge.move_time.Value });
+            Assert.Equal(new[] { -4.29f, 0.46f, -1f }, node.GetChild_Point(0)._Pos);
+            Assert.Equal(new[] { -7.02f, 0.46f, -1f, -6.04f, 0.46f, -1f }, edge.GetChild_LineString(0)._posList);
+        });
     }
 
     class Rows : KSCSVParser
@@ -148,5 +203,23 @@ public class TableTests
             Assert.Equal(new[] { "a", "b" }, rows.Names);
             Assert.Equal(9, rows.End);
         }
+    }
+
+    [Fact]
+    public void CsvListsOfOneQuotedValueEndAtThatFieldUnderADecimalComma()
+    {
+        UnderDecimalComma(() =>
+        {
+            string dir = TempDir();
+            KSMain.Instance.s_Path_MapDataPath = dir;
+            File.WriteAllText(dir + "t.csv", "data,\"2.5\",\"7\",\"x\",\"y\",tail\n");
+            Rows rows = new Rows();
+            rows.LoadFile("t.csv");
+
+            Assert.Equal(new[] { 2.5f, 0f, 0f }, rows.Floats);
+            Assert.Equal(new[] { 7, 0 }, rows.Ints);
+            Assert.Equal(new[] { "x", "y" }, rows.Names);
+            Assert.Equal(5, rows.End);
+        });
     }
 }
