@@ -283,6 +283,8 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
             // Set Material
 			if(newMaterial != null)
 			{
+                // A copy, so two materials that share a texture keep their own name and colour.
+                newMaterial = new Material(newMaterial);
                 Color diffuse = aiMaterial.Diffuse.ToColor();
                 ((UnityEngine.Object)newMaterial).name = aiMaterial.MaterialName;
 
@@ -316,10 +318,13 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
     public Texture2D CreateTexture(string fileName) {
 
         // Reads fileName relative to the scene resource folder. The 1x1 texture is resized by
-        // LoadImage, and null is returned when the bytes do not decode.
+        // LoadImage, and null is returned when the file is missing or its bytes do not decode.
         string curfilePath = (KSMain.Instance.s_Path_Scene_Resource + fileName);
 
         byte[] fileByte = KSFileUtilAPI.readByteFromFile(curfilePath);
+        if(fileByte == null) {
+            return null;
+        }
 
         Texture2D texture = new Texture2D(1, 1);
         bool bIsLoad = texture.LoadImage(fileByte);
@@ -517,7 +522,8 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 				if( curMesh == null )
 					curMesh =new Mesh();
 				// Each node gets its own copy of the cached mesh, because oResMesh is released
-				// when the cache is cleared after the load.
+				// when the cache is cleared after the load. The mesh it replaces is freed.
+				UnityEngine.Object.Destroy(curMesh);
 				curMesh = UnityEngine.Object.Instantiate<Mesh>(meshCash.oResMesh);
 				meshFilter.sharedMesh = curMesh;
 
@@ -745,6 +751,8 @@ public class MeshCashInfo {
         Indices = null;
         Norms   = null;
         UVs     = null;
+        // The nodes hold their own copies, so the cached mesh itself is freed.
+        if (oResMesh != null) UnityEngine.Object.Destroy(oResMesh);
         oResMesh = null;
     }
 }

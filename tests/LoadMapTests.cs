@@ -80,6 +80,20 @@ public class LoadMapTests
     }
 
     [Fact]
+    public void MaterialsSharingATextureKeepTheirOwnNames()
+    {
+        string map = Viewer.CopyMap(), floor = map + "Scenes/1F/Resource/floor.fbx";
+        File.WriteAllText(floor, File.ReadAllText(floor).Replace("floor.png", "shop.png"));
+        using (Viewer v = new Viewer().Open(map))
+        {
+            Material floorMaterial = GameObject.Find("floor").GetComponentsInChildren<Renderer>().Single().sharedMaterial;
+            Assert.Equal("floor_mat", floorMaterial.name);
+            Assert.Equal("shop_mat", ShopMaterial().name);
+            Assert.Same(floorMaterial.mainTexture, ShopMaterial().mainTexture);
+        }
+    }
+
+    [Fact]
     public void MaterialWithoutTextureKeepsItsIndex()
     {
         string map = MapWithShop(fbx => fbx.Replace("C: \"OP\", 1000005, 1000003, \"DiffuseColor\"", ""));
