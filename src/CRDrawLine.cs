@@ -11,8 +11,8 @@ public class CRDrawLine : MonoBehaviour {
 		if(!lineTex) { lineTex = new Texture2D(1, 1); }
 		Vector2 d = end - start;
 		// Turns the slope into degrees. A vertical line divides by zero, and Atan of infinity
-		// still gives 90 degrees.
-		float a = 57.29578F * Mathf.Atan(d.y / d.x);
+		// still gives 90 degrees. A line of zero length has no slope and is not turned.
+		float a = d == Vector2.zero ? 0F : 57.29578F * Mathf.Atan(d.y / d.x);
 		// Atan only covers -90 to 90, so leftward lines are turned the other way.
 		if(d.x < 0F) { a += 180F; }
 		

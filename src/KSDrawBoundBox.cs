@@ -52,11 +52,11 @@ public class KSDrawBoxUnit
 		
 		// Vertices go in pairs, one pair per edge: four front, four back, then four joining the
 		// two faces.
-		GL.Begin(GL.LINES);
-		material.SetPass(0);
-		
-		// The colour is set after SetPass.
+		// The colour is set before SetPass, which applies it, and both before GL.Begin opens the
+		// batch.
 		material.SetColor("_Color", color);
+		material.SetPass(0);
+		GL.Begin(GL.LINES);
 		
 		GL.Vertex3(v3FrontTopLeft.x, v3FrontTopLeft.y, v3FrontTopLeft.z);
 		GL.Vertex3(v3FrontTopRight.x, v3FrontTopRight.y, v3FrontTopRight.z);
