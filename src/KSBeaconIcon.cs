@@ -37,10 +37,14 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
     {
         string sFileName = KSMain.Instance.s_Path_Resource + fileName;
         byte[] bmpBytes = KSFileUtilAPI.readByteFromFile(sFileName);
+        if (bmpBytes == null)
+        {
+            return null;
+        }
         Texture2D tex = new Texture2D(1, 1, TextureFormat.ARGB32, false);
         bool Check = tex.LoadImage(bmpBytes);
-        // LoadImage returns false for unreadable bytes, so the caller gets null rather than a 1x1
-        // placeholder.
+        // A missing file, or LoadImage returning false for unreadable bytes, gives the caller null
+        // rather than a 1x1 placeholder.
         if (Check == false)
         {
             return null;
@@ -129,8 +133,12 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
     {
         KSUtilAPI.Log("KSBeaconIcon End() 01");
         m_IsBuild = false;
-        // Destroying the root also destroys every icon parented to it. The dictionary is cleared
-        // afterwards because its entries would point at destroyed objects.
+        // Destroying the root also destroys every icon parented to it, but not the icons' meshes or
+        // the template, which are freed first. The dictionary is cleared afterwards because its
+        // entries would point at destroyed objects.
+        foreach (KeyValuePair<string, GameObject> lTemp in DictObject)
+            if (lTemp.Value != null) Object.DestroyImmediate(lTemp.Value.GetComponent<MeshFilter>().sharedMesh);
+        Object.DestroyImmediate(oResMesh);
         Object.DestroyImmediate(m_RootBeacon);
         DictObject.Clear();
         KSUtilAPI.Log("KSBeaconIcon End() 02");
@@ -162,7 +170,8 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
             Object_mesh = new Mesh();
         }
         // A copy of the template, so setting this beacon's UVs leaves oResMesh and the other icons
-        // unchanged.
+        // unchanged. The mesh it replaces is freed.
+        Object.Destroy(Object_mesh);
         Object_mesh = UnityEngine.Object.Instantiate(oResMesh) as Mesh; //500KB
         Object_mesh.uv = uv;
         mf.sharedMesh = Object_mesh;

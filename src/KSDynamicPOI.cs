@@ -50,11 +50,14 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
     {
 		foreach(KeyValuePair<string, GameObject> entry in DictObject)
 		{
+			// Each icon's mesh and each label's own material are freed with their objects.
+			if (entry.Value != null) UnityEngine.Object.DestroyImmediate(entry.Value.GetComponent<MeshFilter>().sharedMesh);
 			UnityEngine.GameObject.DestroyImmediate(entry.Value);
 		}
 		
 		foreach(KeyValuePair<string, GameObject> entry in DictObjectText)
 		{
+			if (entry.Value != null) UnityEngine.Object.DestroyImmediate(entry.Value.transform.GetChild(0).GetComponent<Renderer>().material);
 			UnityEngine.GameObject.DestroyImmediate(entry.Value);
 		}
 
@@ -91,7 +94,13 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
         Material oMaterial = KSTextureSystem.Instance.GetMaterial(texname);
         if (oMaterial == null)
         {
+            // A texture that does not load leaves nothing registered or built.
             Texture2D oTexture = this.CreateTexture(texname);
+            if (oTexture == null)
+            {
+                KSUtilAPI.LogError("error addDynamicPoi texture : " + texname);
+                return;
+            }
             oMaterial = new Material(Shader.Find("Unlit/Transparent_Depth1"));
 			oMaterial.name = "mat_dynamicpoi";
             oMaterial.SetColor("_Color", new Color(1, 1, 1));
@@ -726,6 +735,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 		if (DictObject.ContainsKey(id))
 		{
 			GameObject oObject = DictObject[id];
+			UnityEngine.Object.DestroyImmediate(oObject.GetComponent<MeshFilter>().sharedMesh);
 			UnityEngine.GameObject.DestroyImmediate(oObject);
 			DictObject.Remove(id);
 		}
@@ -733,19 +743,24 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 		if (DictObjectText.ContainsKey(id))
 		{
 			GameObject oObject = DictObjectText[id];
+			UnityEngine.Object.DestroyImmediate(oObject.transform.GetChild(0).GetComponent<Renderer>().material);
 			UnityEngine.GameObject.DestroyImmediate(oObject);
 			DictObjectText.Remove(id);
 		}
 	}
 
     /// <summary>
-    /// Returns null when the bytes do not decode. LoadImage resizes the 1x1 texture to the image's
-    /// size.
+    /// Returns null when the file is missing or its bytes do not decode. LoadImage resizes the 1x1
+    /// texture to the image's size.
     /// </summary>
     public Texture2D CreateTexture(string fileName)
     {
         string full_path = KSMain.Instance.s_Path_Resource + fileName;
         byte[] arr_bytes = KSFileUtilAPI.readByteFromFile(full_path);
+        if (arr_bytes == null)
+        {
+            return null;
+        }
         Texture2D texture2D = new Texture2D(1, 1, TextureFormat.ARGB32, false);
         bool encoded = texture2D.LoadImage(arr_bytes);
         if (!encoded)

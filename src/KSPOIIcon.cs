@@ -65,6 +65,10 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
 
         //이미지 로드
         byte[] readBinary = KSFileUtilAPI.readByteFromFile(path);
+        if (readBinary == null)
+        {
+            return null;
+        }
         //png 파일로부터 텍스쳐 생성
         Texture2D texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
         bool isLoad = texture.LoadImage(readBinary);
@@ -144,11 +148,17 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
 
     /// <summary>
     /// Destroying the root also destroys every icon and label, so the dictionaries are cleared to
-    /// drop their now-dead references.
+    /// drop their now-dead references. The icons' meshes, the shared quad and the labels' own
+    /// materials are not part of the objects, so they are freed first.
     /// </summary>
     public void End()
     {
         m_IsBuild = false;
+        foreach (KeyValuePair<string, GameObject> pair in DictObject)
+            if (pair.Value != null) UnityEngine.Object.DestroyImmediate(pair.Value.GetComponent<MeshFilter>().sharedMesh);
+        foreach (KeyValuePair<string, GameObject> pair in DictObjectText)
+            if (pair.Value != null) UnityEngine.Object.DestroyImmediate(pair.Value.transform.GetChild(0).GetComponent<Renderer>().material);
+        UnityEngine.Object.DestroyImmediate(oResMesh);
         UnityEngine.Object.DestroyImmediate(m_RootPOI);
         DictObject.Clear();
         DictObjectText.Clear();
@@ -221,7 +231,8 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
         }
 
         // Each POI gets its own copy of the shared quad so its own uv can be set without changing
-        // the other icons.
+        // the other icons. The mesh it replaces is freed.
+        UnityEngine.Object.Destroy(oMesh);
         oMesh = (Mesh)UnityEngine.Object.Instantiate(oResMesh);
         oMesh.uv = uv;
         meshFilter.sharedMesh = oMesh;
