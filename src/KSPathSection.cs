@@ -86,7 +86,11 @@ public class PathSectionUnit
         points.Clear();
 
         if (oArrow)
+        {
+            // The arrow's own material, made by Build, goes with it.
+            GameObject.DestroyImmediate(oArrow.GetComponent<Renderer>().material);
             GameObject.DestroyImmediate(oArrow);
+        }
     }
     public void SetShow(bool bShow)
     {
@@ -418,7 +422,8 @@ public class KSPassRouteSystem : MonoBehaviour
 
         ListWayPointData.Clear();
         
-        KSPassArrow.Instance.Clear();
+        // At teardown the camera, and with it the arrow system, may already be gone.
+        if (KSPassArrow.Instance != null) KSPassArrow.Instance.Clear();
     }
 
     void OnDestroy()
