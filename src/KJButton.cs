@@ -130,7 +130,8 @@ public class KJButton : MonoBehaviour {
                 if (_atlas == null)
                 {
                     _atlas = CreateTexture(m_strNormalAtlas);
-                    KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, _atlas, null);
+                    if (_atlas != null)
+                        KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, _atlas, null);
                 }
                 m_NormalAtlas = _atlas;
             }
@@ -170,20 +171,25 @@ public class KJButton : MonoBehaviour {
                             if (_atlas == null)
                             {
                                 _atlas = CreateTexture(m_strSelectAtlas);
-                                KSTextureSystem.Instance.RegMaterial(m_strSelectAtlas, _atlas, null);
+                                if (_atlas != null)
+                                    KSTextureSystem.Instance.RegMaterial(m_strSelectAtlas, _atlas, null);
                             }
                             m_SelectAtlas = _atlas;
                         }
 
-                        m_Texture.mainTexture                              = m_SelectAtlas;
-                        m_Texture.uvRect = new Rect(m_rectSelect.x / m_SelectAtlas.width,
-                                                    1 - (m_rectSelect.y / m_SelectAtlas.height + m_rectSelect.height / m_SelectAtlas.height),
-                                                    m_rectSelect.width / m_SelectAtlas.width,
-                                                    m_rectSelect.height / m_SelectAtlas.height);
+                        // A select atlas that failed to load leaves the image as it was.
+                        if (m_SelectAtlas != null)
+                        {
+                            m_Texture.mainTexture                              = m_SelectAtlas;
+                            m_Texture.uvRect = new Rect(m_rectSelect.x / m_SelectAtlas.width,
+                                                        1 - (m_rectSelect.y / m_SelectAtlas.height + m_rectSelect.height / m_SelectAtlas.height),
+                                                        m_rectSelect.width / m_SelectAtlas.width,
+                                                        m_rectSelect.height / m_SelectAtlas.height);
 
-                        // Unlike the normal branch, this has no null check on m_Info.
-                        m_Texture.width = m_Info.size.width;
-                        m_Texture.height = m_Info.size.height;
+                            // Unlike the normal branch, this has no null check on m_Info.
+                            m_Texture.width = m_Info.size.width;
+                            m_Texture.height = m_Info.size.height;
+                        }
                     }
 					// The hit area always follows the layout size, so touches match the drawn
 					// button.
@@ -207,7 +213,8 @@ public class KJButton : MonoBehaviour {
                 if (_atlas == null)
                 {
                     _atlas = CreateTexture(m_strPressAtlas);
-                    KSTextureSystem.Instance.RegMaterial(m_strPressAtlas, _atlas, null);
+                    if (_atlas != null)
+                        KSTextureSystem.Instance.RegMaterial(m_strPressAtlas, _atlas, null);
                 }
                 m_PressAtlas = _atlas;
             }
@@ -222,11 +229,14 @@ public class KJButton : MonoBehaviour {
 
     void OnPress(bool isDown)
     {
-        // Toggle buttons flip their value on every press event, down and up alike, so one tap
-        // toggles twice unless NGUI delivers only one event. Press and release handlers are not
-        // raised on this path.
+        // Toggle buttons flip their value on the press down only, so one tap toggles once. Press
+        // and release handlers are not raised on this path.
         if (m_Toggle.enabled)
         {
+            if (!isDown)
+            {
+                return;
+            }
             if (m_Toggle.value)
             {
                 m_Toggle.value = false;

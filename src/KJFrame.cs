@@ -100,7 +100,8 @@ public class KJFrame : MonoBehaviour {
 				if( null == tex )
 				{
 					tex = CreateTexture( m_strNormalAtlas );
-                    KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, tex, null);
+					if( null != tex )
+						KSTextureSystem.Instance.RegMaterial(m_strNormalAtlas, tex, null);
 				}
 				m_NormalAtlas = tex;
 			}
@@ -130,7 +131,7 @@ public class KJFrame : MonoBehaviour {
 
 					m_Texture.height = m_Info.size.height;
 
-					transform.localScale = new Vector3( 10.0f, 1.0f, 1.0f );
+					transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
 				}
 				break;
 			case UXStretchType.VERTICAL:

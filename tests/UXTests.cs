@@ -170,10 +170,13 @@ public class UXTests
         // A second floor in the list, and the list's background stretched to the screen's height.
         uxf = uxf.Insert(end, uxf.Substring(item, end - item).Replace("1F", "2F"));
         uxf = uxf.Substring(0, list) + uxf.Substring(list, item - list).Replace("<stretchType>NONE", "<stretchType>VERTICAL") + uxf.Substring(item);
+        // The panel stretched to the screen's width.
+        uxf = uxf.Replace("<stretchType>NONE</stretchType>\n  <bgColor>", "<stretchType>HORIZONTAL</stretchType>\n  <bgColor>");
         string map = MapWith(uxf);
         using (Viewer v = OpenUX(map))
         {
-            v.Send(Show("1", "ls_floors,li_1F,li_2F"), "frames 1");
+            v.Send(Show("1", "ls_floors,li_1F,li_2F,fr_panel"), "frames 1");
+            Assert.Equal((0f, 720f), (UXEditorManager.Instance.m_DictBoundRect["fr_panel"].x, UXEditorManager.Instance.m_DictBoundRect["fr_panel"].width));
             ListControl floors = UX("ls_floors").GetComponent<ListControl>();
             Assert.Equal((400, 1280), (floors.m_BackGround.m_Texture.width, floors.m_BackGround.m_Texture.height));
             Assert.Equal(new Vector4(0, 0, 400, 600), floors.m_ScrollView.baseClipRegion);
@@ -182,6 +185,31 @@ public class UXTests
             Assert.Equal(new Vector3(0, 0, 0), UX("li_1F").transform.localPosition);
             Assert.Equal(new Vector3(0, -80, 0), UX("li_2F").transform.localPosition);
             Assert.Equal((400, 80), (UX("li_2F").GetComponent<ListControlItem>().m_Background.m_Texture.width, UX("li_2F").GetComponent<ListControlItem>().m_Background.m_Texture.height));
+        }
+        Directory.Delete(map, true);
+    }
+
+    [Fact]
+    public void ACheckButtonTogglesOncePerTapAndLivesWithoutItsSelectImage()
+    {
+        string uxf = File.ReadAllText(Viewer.MapDir + "UX/main.uxf");
+        int start = uxf.IndexOf("<UXObject xsi:type=\"UXButton\""), end = uxf.IndexOf("<UXObject xsi:type=\"UXList\"");
+        string ok = uxf.Substring(start, end - start).Replace("<buttonType>BUTTON", "<buttonType>CHECK");
+        // bt_on at (0,-200): pixel (360,440); bt_off at (250,-200), its select image missing: pixel (610,440).
+        string on = ok.Replace("bt_ok", "bt_on").Replace("-400", "-200");
+        string off = on.Replace("bt_on", "bt_off").Replace("<posX>0", "<posX>250").Replace("<spriteAtlasSelected>ux_atlas", "<spriteAtlasSelected>missing");
+        string map = MapWith(uxf.Insert(end, on + off));
+        using (Viewer v = OpenUX(map))
+        {
+            Assert.Equal("callback_loadUX(\"1\", \"1\")", v.Calls.Last());
+            UIToggle toggleOn = UX("bt_on").GetComponent<UIToggle>(), toggleOff = UX("bt_off").GetComponent<UIToggle>();
+            Assert.True(toggleOn.value && toggleOff.value);
+            v.Send(Show("1", "bt_on,bt_off"), "touch 360 440 Began", "touch 360 440 Ended");
+            Assert.False(toggleOn.value);
+            Assert.Equal(new Rect(0, 0.5f, 0.5f, 0.5f), UX("bt_on").GetComponent<UITexture>().uvRect);
+            v.Send("touch 610 440 Began", "touch 610 440 Ended", "touch 610 440 Began", "touch 610 440 Ended");
+            Assert.True(toggleOff.value);
+            Assert.DoesNotContain("Exception", v.Log);
         }
         Directory.Delete(map, true);
     }
