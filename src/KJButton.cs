@@ -73,6 +73,7 @@ public class KJButton : MonoBehaviour {
         if (false == bLoad)
         {
             Debug.LogError("CreateTexture " + fileName + " Error !!!");
+            Destroy(_texture);
             return null;
         }
 

@@ -39,6 +39,7 @@ public class KJFrame : MonoBehaviour {
 		bool validLoad = tex.LoadImage( value );
 		if( false == validLoad )
 		{
+			Destroy( tex );
 			return null;
 		}
 
