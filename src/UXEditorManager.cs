@@ -17,7 +17,8 @@ public class UXEditorManager : MonoBehaviour
 
     /// <summary>
     /// Builds one object per id; ids already in m_Dict are skipped, so loading a file again adds
-    /// nothing. Every new object starts hidden until SetShow shows it.
+    /// nothing, and so are objects CreateItem builds nothing for (a canvas or dialog). Every new
+    /// object starts hidden until SetShow shows it.
     /// </summary>
     public void LoadUXObject(string filename)
     {
@@ -40,6 +41,7 @@ public class UXEditorManager : MonoBehaviour
             // A null id throws here, since Dictionary keys cannot be null.
             if (m_Dict.ContainsKey(ux.id)) continue;
             GameObject parentObj = UXItem.CreateItem(ux);
+            if (parentObj == null) continue;
             m_Dict.Add(list[i].id, parentObj);
 
             KSUtilAPI.Log("UXEditorManager LoadUXObject ux id = : " + list[i].id );

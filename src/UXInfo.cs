@@ -121,12 +121,12 @@ public class UXInfo : MonoBehaviour {
                     // The label must use a bitmap font; a null bitmapFont throws here.
                     retLabel.fontName = label.bitmapFont.name;
 
-                    // Values above zero are cast by number, so TextAlign must keep the numbering
-                    // of NGUI's alignment enum; zero or less becomes LEFT.
+                    // TextAlign sits one below NGUI's alignment (Left is 1), as UXItem.CreateLabel
+                    // reads it back; zero (Automatic) or less becomes LEFT.
                     int nResult = (int)label.alignment;
                     if (nResult > 0)
                     {
-                        retLabel.textAlign = (TextAlign)nResult;
+                        retLabel.textAlign = (TextAlign)(nResult - 1);
                     }
                     else
                     {

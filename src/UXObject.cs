@@ -5,6 +5,7 @@ using UnityEngine;
 /// Every subtype must be listed here, or a List&lt;UXObject&gt; holding it cannot be written or
 /// read back as XML.
 /// </summary>
+[XmlInclude(typeof(UXCanvas))]
 [XmlInclude(typeof(UXLabel))]
 [XmlInclude(typeof(UXButton))]
 [XmlInclude(typeof(UXDialog))]

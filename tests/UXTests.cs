@@ -213,4 +213,27 @@ public class UXTests
         }
         Directory.Delete(map, true);
     }
+
+    [Fact]
+    public void ASavedLayoutWithACanvasLoadsAgainAndKeepsALabelsAlignment()
+    {
+        string map = Viewer.CopyMap(), id;
+        using (Viewer v = OpenUX(map))
+        {
+            UXInfo title = UX("lb_title").GetComponent<UXInfo>();
+            title.SetInfo(UXType.LABEL);
+            id = title.GetInfo().id;
+            XmlSerializationContainer<UXObject> saved = new XmlSerializationContainer<UXObject>();
+            saved.Add(new UXCanvas { id = "cv_main" });
+            saved.Add(title.GetInfo());
+            saved.Serialize(map + "UX/main.uxf");
+        }
+        using (Viewer v = OpenUX(map))
+        {
+            Assert.Equal("callback_loadUX(\"1\", \"1\")", v.Calls.Last());
+            Assert.Equal(new[] { id }, UXEditorManager.Instance.m_Dict.Keys);
+            Assert.Equal(NGUIText.Alignment.Center, UX(id).GetComponent<UILabel>().alignment);
+        }
+        Directory.Delete(map, true);
+    }
 }
