@@ -126,8 +126,9 @@ public class UXItem : MonoBehaviour {
 
 		Transform parent = SearchParent(ux,ref objParent);
 
-		// A list item needs a list to live in; with no parent it is not created at all.
-		if(objParent == null)
+		// A list item needs a list to live in; with no parent, or a parent that is not a list, it is
+		// not created at all.
+		if(objParent == null || objParent.GetComponent<ListControl>() == null)
 			return null;
 
 		GameObject obj = KJUtils.CreateBasicGameObject( Resources.Load("Prefabs/ListControlItem") as GameObject , parent) ;
@@ -300,6 +301,11 @@ public class UXItem : MonoBehaviour {
 			Extensions.SetLocalPositionX(obj.transform, -100);
 			info.SetInfo(UXType.LIST);
 
+			if(objParent != null )
+			{
+				UXInfo infoParent = objParent.GetComponent<UXInfo>();
+				info.SetParent(infoParent.GetInfo().id);
+			}
 		}
 		else
 		{

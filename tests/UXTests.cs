@@ -236,4 +236,21 @@ public class UXTests
         }
         Directory.Delete(map, true);
     }
+
+    [Fact]
+    public void ANewListGoesUnderTheSelectionAndANewItemOnlyUnderAList()
+    {
+        using (Viewer v = OpenUX())
+        {
+            UXEditorManager.Instance.m_SelectedUXGameObject = UX("fr_panel");
+            UXObject list = UXItem.CreateList().GetComponent<UXInfo>().GetInfo();
+            Assert.Equal("fr_panel", list.parentId);
+            // As read back from a saved layout.
+            Assert.Same(UX("fr_panel").transform, UXItem.CreateItem(list).transform.parent);
+            UXEditorManager.Instance.m_SelectedUXGameObject = UX("bt_ok");
+            int children = UX("bt_ok").transform.childCount;
+            Assert.Null(UXItem.CreateListItem());
+            Assert.Equal(children, UX("bt_ok").transform.childCount);
+        }
+    }
 }
