@@ -838,9 +838,9 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if(Msg.messageType.Equals("showMapUI"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-			int nshow = System.Convert.ToInt32(m_messageExt.Param1);
 			try
 			{
+				int nshow = System.Convert.ToInt32(m_messageExt.Param1);
 				bool bshow = nshow == 1?true:false;
 				
 				KSCommonAPI.Instance.ShowMapUI( bshow );
@@ -854,11 +854,18 @@ public class KSAndroidPluginManager : MonoBehaviour
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			string name = m_messageExt.Param1;
-			int nshow = System.Convert.ToInt32(m_messageExt.Param2);
+			try
+			{
+				int nshow = System.Convert.ToInt32(m_messageExt.Param2);
 			
-			bool bshow = nshow == 1?true:false;
+				bool bshow = nshow == 1?true:false;
 			
-			KSCommonAPI.Instance.SetShowUX( name, bshow );			
+				KSCommonAPI.Instance.SetShowUX( name, bshow );
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error setShowUX : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("getPoiInfo"))
 		{
@@ -1111,33 +1118,59 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if(Msg.messageType.Equals("showAllPOI"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-			int nview = System.Convert.ToInt32(m_messageExt.Param1);
-			bool bview = nview == 1?true:false;
+			try
+			{
+				int nview = System.Convert.ToInt32(m_messageExt.Param1);
+				bool bview = nview == 1?true:false;
 		
-			KSCommonAPI.Instance.ShowAllPoi( bview );
-					
+				KSCommonAPI.Instance.ShowAllPoi( bview );
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error showAllPOI : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("speedzoom"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-			float Data = (float)System.Convert.ToDouble(m_messageExt.Param1);
-			KSCommonAPI.Instance.SetSpeedZoom( Data );
-					
+			try
+			{
+				float Data = (float)System.Convert.ToDouble(m_messageExt.Param1);
+				KSCommonAPI.Instance.SetSpeedZoom( Data );
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error speedzoom : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("speedpitchyaw"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-			float Data = (float)System.Convert.ToDouble(m_messageExt.Param1);
-			KSCommonAPI.Instance.SetSpeedPitchYaw( Data );
+			try
+			{
+				float Data = (float)System.Convert.ToDouble(m_messageExt.Param1);
+				KSCommonAPI.Instance.SetSpeedPitchYaw( Data );
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error speedpitchyaw : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("setDebugMode"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			KSUtilAPI.Log("setDebugMode msg : " + Msg.message);
-			int nData = System.Convert.ToInt32(m_messageExt.Param1);
-			bool bDebug = nData == 1?true:false;
+			try
+			{
+				int nData = System.Convert.ToInt32(m_messageExt.Param1);
+				bool bDebug = nData == 1?true:false;
 		
-			KSUtilAPI.s_bShowDebugMode = bDebug;
+				KSUtilAPI.s_bShowDebugMode = bDebug;
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error setDebugMode : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("loadUX"))
 		{
@@ -1410,6 +1443,7 @@ public class KSAndroidPluginManager : MonoBehaviour
 				// 실행순서를 재정렬한다.
 				m_ListActionMsg.Sort(delegate (cMessage m0 , cMessage m1) {
 				if (m0.timeid < m1.timeid) return -1;
+				if (m0.timeid > m1.timeid) return 1;
 				return 0;
 				});
 				foreach( cMessage elem in m_ListActionMsg )

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 public class MessageQueueTests
@@ -37,6 +39,40 @@ public class MessageQueueTests
             v.Send("frames 1");
             // setUXText waits for a UX; both setProjectId messages ran in one batch, oldest first.
             Assert.Equal("second", manager.m_messageExt.Param1);
+        }
+    }
+
+    [Fact]
+    public void ABatchRunsOldestFirstWhenTheOlderMessageHadToWait()
+    {
+        using (Viewer v = new Viewer().Open())
+        {
+            // The first setMyPosition waits for the marker, which loadMyPosition builds in the same frame.
+            KSAndroidPluginManager manager = KSAndroidPluginManager.GetInstance();
+            manager.SendMapViewerMessageType("setMyPosition");
+            manager.SendMapViewerMessage("{\"Param1\":\"1\",\"Param2\":\"0\",\"Param3\":\"1\"}");
+            manager.SendMapViewerMessageType("loadMyPosition");
+            manager.SendMapViewerMessage("{\"uvStartPosX\":\"21\",\"uvStartPosY\":\"11\",\"uvEndPosX\":\"77\",\"uvEndPosY\":\"90\",\"texName\":\"MyIconAtlas.png\"}");
+            manager.SendMapViewerMessageType("setMyPosition");
+            manager.SendMapViewerMessage("{\"Param1\":\"2\",\"Param2\":\"0\",\"Param3\":\"2\"}");
+            v.Send("frames 1");
+            GameObject marker = (GameObject)typeof(KSMyIcon).GetField("m_oMyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KSMyIcon.Instance);
+            Assert.Equal(new Vector3(2, 0, 2), marker.transform.position);
+        }
+    }
+
+    [Fact]
+    public void ACommandWhoseNumberDoesNotParseIsLoggedAndTheQueueGoesOn()
+    {
+        using (Viewer v = new Viewer().Open())
+        {
+            string[] types = { "speedzoom", "speedpitchyaw", "setDebugMode", "showAllPOI", "showMapUI", "setShowUX" };
+            foreach (string type in types)
+                v.Send(type + " {\"Param1\":\"x\",\"Param2\":\"x\"}");
+            v.Send("setProjectId {\"Param1\":\"next\"}");
+            foreach (string type in types)
+                Assert.Contains("error " + type + " : ", v.Log);
+            Assert.Contains("project_id : next", v.Log);
         }
     }
 }
