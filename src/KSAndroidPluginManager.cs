@@ -1528,6 +1528,9 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if (KSUtilAPI.s_bStandalonetest)
 			return;
 		
+		if (Application.platform == RuntimePlatform.WindowsEditor)
+			return;
+		
 		KSUtilAPI.Log("getCurrentMapId_Event start 01 ");
 		
 		jsonPOIListVal.Clear();
