@@ -128,7 +128,7 @@ public class KSMain : MonoBehaviour {
     public float camera_width = 720f;//default size. 720  1280
     /// <summary>
     /// Grows only through BuildBound and is never reset by ClearScene, so it spans every map loaded
-    /// since startup.
+    /// since startup. Its zero-size start is replaced by the first object's box.
     /// </summary>
     private Bounds m_BoundWorld = new Bounds();
 
@@ -211,17 +211,17 @@ public class KSMain : MonoBehaviour {
     }
     public void LoadMap( string map_id, bool bUse_Current_Cam )
     {
-        s_CurrentSceneID = map_id;
         KSUtilAPI.Log ("LoadMap 1 : " + map_id );
         string scene_path = KSCommonAPI.Instance.mPathWorkSpace.FindPathScene ( map_id );
-        // A map id that is not registered is only logged. Loading still goes on with an empty
-        // scene path.
+        // A map id that is not registered is only logged, and the current map stays.
         if (scene_path.Length == 0) {
             foreach( string path in KSCommonAPI.Instance.mPathWorkSpace.ListScenePath ){
                 KSUtilAPI.LogError ("reg map path:" + path);
             }
             KSUtilAPI.LogError ("not add map :" + map_id);
+            return;
         }
+        s_CurrentSceneID = map_id;
         KSUtilAPI.Log ("LoadMap 2");
         KSUtilAPI.Log ("LoadMap scene_path :" + scene_path);
         LoadScene_Coroutine( scene_path );
@@ -300,6 +300,11 @@ public class KSMain : MonoBehaviour {
             }
             hModel.ObjectID = ObjectInfo.ObjectID;
             hModel.eType = KSModel.eModelType.building;
+            // The pose is applied before BuildBound, so the bounds and collider come from renderer
+            // bounds where the object ends up.
+            obj.transform.position = new Vector3 (ObjectInfo.PosX, ObjectInfo.PosY, ObjectInfo.PosZ);
+            obj.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
+            obj.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
             // Only non-static objects (IsStatic other than 1) get a BoxCollider, so only they can
             // be hit by the tap raycasts. Every object still widens the world bounds.
             if(node.IsStatic == 1){
@@ -308,11 +313,6 @@ public class KSMain : MonoBehaviour {
                 BuildBound( obj, true );
             }
             
-            // The pose is applied after BuildBound, so the bounds and collider come from renderer
-            // bounds at the pose the loader returned.
-            obj.transform.position = new Vector3 (ObjectInfo.PosX, ObjectInfo.PosY, ObjectInfo.PosZ);
-            obj.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
-            obj.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
             
             for (int j = 0; j < ObjectInfo.GetCount () ; j++)
             {
@@ -675,15 +675,15 @@ public class KSMain : MonoBehaviour {
             KSModel hModel = obj.AddComponent<KSModel>();
             hModel.ObjectID = ObjectInfo.ObjectID;
             hModel.eType = KSModel.eModelType.building;
+            obj.transform.position = new Vector3 (ObjectInfo.PosX, ObjectInfo.PosY, ObjectInfo.PosZ);
+            obj.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
+            obj.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
             if(node.IsStatic == 1){
                 BuildBound( obj, false );
             }else{
                 BuildBound( obj, true );
             }
             
-            obj.transform.position = new Vector3 (ObjectInfo.PosX, ObjectInfo.PosY, ObjectInfo.PosZ);
-            obj.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
-            obj.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
 
             for (int j = 0; j < ObjectInfo.GetCount () ; j++)
             {
@@ -727,30 +727,47 @@ public class KSMain : MonoBehaviour {
         return Instantiate (obj_node.obj, this.transform.position, this.transform.rotation) as GameObject;
     }
     /// <summary>
-    /// The bounds start as a zero-size box at the world origin, so the origin is always inside
-    /// them. A renderer spanning (9,-1,9)–(11,1,11) gives a box spanning (0,-1,0)–(11,1,11), with
-    /// center (5.5,0,5.5) and size (11,2,11).
+    /// The bounds start from the first renderer's box, so they hold only the renderers. A
+    /// renderer spanning (9,-1,9)–(11,1,11) gives a box with center (10,0,10) and size (2,2,2).
     /// </summary>
     public void BuildBound( GameObject root, bool bActive )
     {
-        Bounds cur_bound = new Bounds (Vector3.zero, Vector3.zero);
         Renderer[] arrRenderer = root.GetComponentsInChildren<Renderer>();
+        Bounds cur_bound = arrRenderer.Length > 0 ? arrRenderer[0].bounds : new Bounds (root.transform.position, Vector3.zero);
         foreach (Renderer hRenderer in arrRenderer)
         {
             cur_bound.Encapsulate(hRenderer.bounds);
         }
             
-            // Collider center and size are given in world terms from renderer bounds but set in
-            // the root's local space.
+            // The collider is set in the root's local space, so the renderers are measured again
+            // with the root's pose taken off for a moment.
             if (bActive == true) {
                 BoxCollider hBoxCollider =  root.GetComponent<BoxCollider>();
                 if(hBoxCollider == null){
                     hBoxCollider = root.AddComponent<BoxCollider>();
                 }                
-                hBoxCollider.center = cur_bound.center;
-                hBoxCollider.size = cur_bound.size;
+                Vector3 vPos = root.transform.position;
+                Quaternion qRot = root.transform.rotation;
+                Vector3 vScale = root.transform.localScale;
+                root.transform.position = Vector3.zero;
+                root.transform.rotation = Quaternion.identity;
+                root.transform.localScale = Vector3.one;
+                Bounds local_bound = arrRenderer.Length > 0 ? arrRenderer[0].bounds : new Bounds (Vector3.zero, Vector3.zero);
+                foreach (Renderer hRenderer in arrRenderer)
+                {
+                    local_bound.Encapsulate(hRenderer.bounds);
+                }
+                root.transform.position = vPos;
+                root.transform.rotation = qRot;
+                root.transform.localScale = vScale;
+                hBoxCollider.center = local_bound.center;
+                hBoxCollider.size = local_bound.size;
             }
             
+            // The world bounds start as the first object's box, not as a box at the origin.
+            if (m_BoundWorld.size == Vector3.zero) {
+                m_BoundWorld = cur_bound;
+            }
             m_BoundWorld.Encapsulate(cur_bound );                                 
     }
     public Bounds GetWorldBound()

@@ -33,8 +33,9 @@ public class LoadMapTests
             Assert.False(GameObject.Find("shop_open") != null);
             Assert.Equal(new Vector3(10, 0, 10), shop.GetComponent<BoxCollider>().bounds.min);
             Assert.Equal(new Vector3(30, 10, 30), shop.GetComponent<BoxCollider>().bounds.max);
-            // BuildBound runs before the scene's pose is applied: the world bounds hold the models as loaded.
-            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), KSMain.Instance.GetWorldBound().max);
+            // The world bounds hold the models where the scene puts them, and no more.
+            Assert.Equal(new Vector3(-50, -0.5f, -50), KSMain.Instance.GetWorldBound().min);
+            Assert.Equal(new Vector3(50, 10, 50), KSMain.Instance.GetWorldBound().max);
             Assert.True(KSSingleton<KSPOIIcon>.Instance.IsBuild() && KSSingleton<KSBeaconIcon>.Instance.IsBuild());
             Assert.Equal(4, KSSingleton<KSTablePOI>.Instance.TablePOIInfo.GetCount());
             Assert.Equal(new[] { "callback_OnLoadStart(\"\")", "callback_loadMap(\"1\", \"1\")" }, v.Calls);
@@ -44,16 +45,31 @@ public class LoadMapTests
     }
 
     [Fact]
-    public void UnknownMapIsLoggedWithoutCallbackAndLaterCommandsRun()
+    public void UnknownMapIsLoggedAndKeepsTheMapAndReloadingKeepsTheCollider()
     {
         using (Viewer v = new Viewer().Open())
         {
-            v.Send("loadMap {\"Param1\":\"B9\",\"Param2\":\"0\"}");
+            v.Send("loadMap {\"Param1\":\"B9\",\"Param2\":\"0\"}", "getCurrentMapId {}");
             Assert.Contains("not add map :B9", v.Log);
             Assert.Single(v.Calls, "callback_loadMap(\"1\", \"1\")");
+            Assert.Equal("callback_getCurrentMapId(\"1F\")", v.Calls.Last());
+            Assert.NotNull(GameObject.Find("shop"));
             v.Send("loadMap {\"Param1\":\"1F\",\"Param2\":\"0\"}");
             Assert.Equal(2, v.Calls.Count(c => c == "callback_loadMap(\"1\", \"1\")"));
+            // The second load finds the model cached at its pose; the collider still fits it.
+            Bounds box = GameObject.Find("shop").GetComponent<BoxCollider>().bounds;
+            Assert.Equal(new Vector3(10, 0, 10), box.min);
+            Assert.Equal(new Vector3(30, 10, 30), box.max);
         }
+    }
+
+    [Fact]
+    public void WorldBoundsOfAMapAwayFromTheOriginHoldOnlyTheMap()
+    {
+        string dir = Viewer.CopyMap(), nsf = dir + "Scenes/1F/1F.nsf";
+        File.WriteAllText(nsf, File.ReadAllText(nsf).Replace("<PosX>0</PosX>", "<PosX>1000</PosX>").Replace("<PosX>20</PosX>", "<PosX>1020</PosX>"));
+        using (Viewer v = new Viewer().Open(dir))
+            Assert.Equal(new Vector3(950, -0.5f, -50), KSMain.Instance.GetWorldBound().min);
     }
 
     /// <summary>A copy of the test map whose shop model is changed by edit.</summary>
