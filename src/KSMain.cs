@@ -337,6 +337,7 @@ public class KSMain : MonoBehaviour {
                 obj_state.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
                 obj_state.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
                 obj_state.SetActive( false );
+                StateNode.obj = obj_state;
                     
                 node.AddStateNode( StateNode );                    
             }    
@@ -706,6 +707,7 @@ public class KSMain : MonoBehaviour {
                 obj_state.transform.rotation = new Quaternion (ObjectInfo.RotX, ObjectInfo.RotY, ObjectInfo.RotZ, ObjectInfo.RotW);
                 obj_state.transform.localScale = new Vector3 (ObjectInfo.ScaleX, ObjectInfo.ScaleY, ObjectInfo.ScaleZ);                
                 obj_state.SetActive( false );
+                StateNode.obj = obj_state;
                     
                 node.AddStateNode( StateNode );                    
             }        
@@ -713,12 +715,12 @@ public class KSMain : MonoBehaviour {
         m_IsCompleteLoadScene = true;
     }
     /// <summary>
-    /// Looks up a loaded map object by file name, e.g. "a/b/wall.fbx" gives "wall.fbx". A match is
+    /// Looks up a loaded map object by file name, e.g. "a/b/wall.fbx" gives "wall". A match is
     /// cloned at this component's pose. Otherwise the path is loaded through the FBX loader.
     /// </summary>
     public GameObject CreateObject(string path, int IsStatic)
     {
-        string name = Path.GetFileName (path);
+        string name = Path.GetFileNameWithoutExtension (path);
         KSMain.ObjNode obj_node = FindObjNodeFromName (name);
         if ( obj_node == null) {
             bool bExist = false;       
@@ -964,8 +966,8 @@ public class KSMain : MonoBehaviour {
         return true;            
     }
     /// <summary>
-    /// Returns true only when a POI or the position icon was hit. m_hTouchInfo is shared, so the
-    /// no-hit branch passes the values left from the previous tap.
+    /// Returns true only when a POI or the position icon was hit. A miss passes no touch info,
+    /// as PickTouchEventUp does.
     /// </summary>
     public bool PickTouchEvent( Vector3 vPickPos )
     {
@@ -1035,7 +1037,7 @@ public class KSMain : MonoBehaviour {
             }
 
         }else{
-            KSCommonAPI.Instance.OnTouchInfo( Touch_Info.Touch_MapUp, m_hTouchInfo);
+            KSCommonAPI.Instance.OnTouchInfo( Touch_Info.Touch_MapUp, null);
         }
         return bResultEvent;        
     }
