@@ -95,9 +95,8 @@ public class KSTouchControl : MonoBehaviour {
 	}
 	
 	public void SetIsInitCameraParam ( bool bInit ) {
-		// The argument is ignored. Any call marks init as done, which makes later
-		// setInitCameraParam calls return at once.
-		m_IsInitCameraParam = true;
+		// True makes later setInitCameraParam calls return at once; false lets the next one run.
+		m_IsInitCameraParam = bInit;
 	}
 	
 	public bool GetIsInitCameraParam () {
@@ -230,13 +229,13 @@ public class KSTouchControl : MonoBehaviour {
 						
 						m_bZoomTouch 	= false;	
 
-						m_rtPickBound.center	= Input.GetTouch ( 0 ).position;
-						
 						// The tap tolerance square scales with screen width: 30 px at 720 px wide,
-						// 60 px at 1440 px wide.
+						// 60 px at 1440 px wide. Its size is set first, so the center lands on the touch.
 						float size			= ( (float)Screen.width / 720.0f ) * 30.0f;
 						m_rtPickBound.width	= size;
 						m_rtPickBound.height= size;
+
+						m_rtPickBound.center	= Input.GetTouch ( 0 ).position;
 						
 						m_bPickUp			= true;
 
@@ -421,11 +420,11 @@ public class KSTouchControl : MonoBehaviour {
 				bMouseDown = true;
 				
 				hit_position 			= Input.mousePosition;
-				Panning_Move ( hit_position );
+				Panning_Begin ( hit_position );
 			}
 
 			if (bMouseDown && Input.GetMouseButton (0)) {
-				hit_position			= Input.mousePosition;
+				current_position		= Input.mousePosition;
 				Panning_Move ( hit_position );
 			}
 		}
