@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System.Text;
+using System.Collections.Generic;
 
 public static class KSFileUtilAPI  {
 	
@@ -76,17 +77,15 @@ public static class KSFileUtilAPI  {
         if (File.Exists(path))
         {
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-            // At most 50000 lines can be read. A longer file throws IndexOutOfRangeException.
-            string[] tempVer = new string [50000];
+            List<string> tempVer = new List<string>();
 
             int curVerCount = 0;
             {
-                int lineCounter = 0;
                 using (StreamReader reader = new StreamReader(fileStream))
                 {
                     while (reader.Peek() >= 0)
                     {
-                        tempVer[lineCounter++] = reader.ReadLine();
+                        tempVer.Add(reader.ReadLine());
                         curVerCount++;
                     }
                     reader.Close();

@@ -116,6 +116,6 @@ public static class KSUtilAPI {
     // Debug.Log Control
     public static void LogError(System.Object message) {
 
-        Debug.Log(message);
+        Debug.LogError(message);
     }
 }
