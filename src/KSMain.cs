@@ -313,7 +313,6 @@ public class KSMain : MonoBehaviour {
                 BuildBound( obj, true );
             }
             
-            
             for (int j = 0; j < ObjectInfo.GetCount () ; j++)
             {
                 KSObjectStateInfo hStateInfo = ObjectInfo.GetChild(j);
@@ -684,7 +683,6 @@ public class KSMain : MonoBehaviour {
             }else{
                 BuildBound( obj, true );
             }
-            
 
             for (int j = 0; j < ObjectInfo.GetCount () ; j++)
             {
