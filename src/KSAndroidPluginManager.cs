@@ -720,8 +720,14 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if(Msg.messageType.Equals("setBackgroundColor"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-
-			KSCommonAPI.Instance.SetBackgroundColor( m_messageExt.Param1 );
+			try
+			{
+				KSCommonAPI.Instance.SetBackgroundColor( m_messageExt.Param1 );
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error setBackgroundColor : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("setCameraMode"))
 		{
@@ -1283,8 +1289,14 @@ public class KSAndroidPluginManager : MonoBehaviour
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			KSUtilAPI.Log("setColorTextDynamicPOI msg : " + Msg.message);
-			
-			KSCommonAPI.Instance.setColorTextDynamicPOI(m_messageExt.Param1, m_messageExt.Param2);
+			try
+			{
+				KSCommonAPI.Instance.setColorTextDynamicPOI(m_messageExt.Param1, m_messageExt.Param2);
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error setColorTextDynamicPoi : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("showDynamicPoi"))
 		{
@@ -1352,8 +1364,14 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if(Msg.messageType.Equals("setColorTextPoi"))
 		{
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
-			KSCommonAPI.Instance.setColorTextPOI(m_messageExt.Param1);
-		
+			try
+			{
+				KSCommonAPI.Instance.setColorTextPOI(m_messageExt.Param1);
+			}
+			catch
+			{
+				KSUtilAPI.LogError("error setColorTextPoi : " + Msg.message);
+			}
 		}else
 		if(Msg.messageType.Equals("setMyPositionType"))
 		{

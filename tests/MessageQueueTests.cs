@@ -62,11 +62,12 @@ public class MessageQueueTests
     }
 
     [Fact]
-    public void ACommandWhoseNumberDoesNotParseIsLoggedAndTheQueueGoesOn()
+    public void ACommandWhoseParameterDoesNotParseIsLoggedAndTheQueueGoesOn()
     {
         using (Viewer v = new Viewer().Open())
         {
-            string[] types = { "speedzoom", "speedpitchyaw", "setDebugMode", "showAllPOI", "showMapUI", "setShowUX" };
+            string[] types = { "speedzoom", "speedpitchyaw", "setDebugMode", "showAllPOI", "showMapUI", "setShowUX",
+                               "setBackgroundColor", "setColorTextPoi" };
             foreach (string type in types)
                 v.Send(type + " {\"Param1\":\"x\",\"Param2\":\"x\"}");
             v.Send("setProjectId {\"Param1\":\"next\"}");
