@@ -733,11 +733,7 @@ public class KSMain : MonoBehaviour {
     public void BuildBound( GameObject root, bool bActive )
     {
         Renderer[] arrRenderer = root.GetComponentsInChildren<Renderer>();
-        Bounds cur_bound = arrRenderer.Length > 0 ? arrRenderer[0].bounds : new Bounds (root.transform.position, Vector3.zero);
-        foreach (Renderer hRenderer in arrRenderer)
-        {
-            cur_bound.Encapsulate(hRenderer.bounds);
-        }
+        Bounds cur_bound = EncloseRenderers( arrRenderer, root.transform.position );
             
             // The collider is set in the root's local space, so the renderers are measured again
             // with the root's pose taken off for a moment.
@@ -752,11 +748,7 @@ public class KSMain : MonoBehaviour {
                 root.transform.position = Vector3.zero;
                 root.transform.rotation = Quaternion.identity;
                 root.transform.localScale = Vector3.one;
-                Bounds local_bound = arrRenderer.Length > 0 ? arrRenderer[0].bounds : new Bounds (Vector3.zero, Vector3.zero);
-                foreach (Renderer hRenderer in arrRenderer)
-                {
-                    local_bound.Encapsulate(hRenderer.bounds);
-                }
+                Bounds local_bound = EncloseRenderers( arrRenderer, Vector3.zero );
                 root.transform.position = vPos;
                 root.transform.rotation = qRot;
                 root.transform.localScale = vScale;
@@ -769,6 +761,18 @@ public class KSMain : MonoBehaviour {
                 m_BoundWorld = cur_bound;
             }
             m_BoundWorld.Encapsulate(cur_bound );                                 
+    }
+    /// <summary>
+    /// The box around the renderers as they stand now; with none, an empty box at vEmpty.
+    /// </summary>
+    static Bounds EncloseRenderers( Renderer[] arrRenderer, Vector3 vEmpty )
+    {
+        Bounds bound = arrRenderer.Length > 0 ? arrRenderer[0].bounds : new Bounds (vEmpty, Vector3.zero);
+        foreach (Renderer hRenderer in arrRenderer)
+        {
+            bound.Encapsulate(hRenderer.bounds);
+        }
+        return bound;
     }
     public Bounds GetWorldBound()
     {
