@@ -142,9 +142,8 @@ public class KSTableBeacon : KSSingleton<KSTableBeacon>
     {
         XmlSerializer serializer = new XmlSerializer(typeof(KSTableBeaconInfo));
 
-        string filepath = filename;
         // FileMode.Create overwrites any existing file.
-        FileStream sr = new FileStream(filepath, FileMode.Create, FileAccess.Write);
+        FileStream sr = new FileStream(filename, FileMode.Create, FileAccess.Write);
         StreamWriter r = new StreamWriter(sr, Encoding.UTF8);
 
         serializer.Serialize(r, TableBeanconInfo);

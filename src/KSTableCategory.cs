@@ -101,9 +101,8 @@ public  class KSTableCategory : KSSingleton<KSTableCategory>
     public void Save(string filename)
     {
         XmlSerializer ser = new XmlSerializer(typeof(KSTableCategoryInfo));
-        string file = filename;
         // FileMode.Create truncates any existing file at this path.
-        FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
+        FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
         ser.Serialize(writer, TableCategoryInfo);
         writer.Dispose();

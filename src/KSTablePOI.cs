@@ -313,9 +313,8 @@ public class KSTablePOI : KSSingleton<KSTablePOI>
     public void Save(string filename)
     {
         XmlSerializer ser = new XmlSerializer(typeof(KSTablePOIInfo));
-        string file = filename;
         // Overwrites any existing file.
-        FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
+        FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
         StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
         try
         {
