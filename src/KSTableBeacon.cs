@@ -143,12 +143,12 @@ public class KSTableBeacon : KSSingleton<KSTableBeacon>
         XmlSerializer serializer = new XmlSerializer(typeof(KSTableBeaconInfo));
 
         // FileMode.Create overwrites any existing file.
-        FileStream sr = new FileStream(filename, FileMode.Create, FileAccess.Write);
-        StreamWriter r = new StreamWriter(sr, Encoding.UTF8);
+        FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
+        StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
 
-        serializer.Serialize(r, TableBeanconInfo);
-        r.Dispose();
-        sr.Close();
-        sr.Dispose();
+        serializer.Serialize(writer, TableBeanconInfo);
+        writer.Dispose();
+        fs.Close();
+        fs.Dispose();
     }
 }
