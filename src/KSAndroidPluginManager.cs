@@ -666,11 +666,11 @@ public class KSAndroidPluginManager : MonoBehaviour
 			KSUtilAPI.Log("loadMap : " + m_messageExt.Param1);
 			try
 			{
-				int zoomin_pitch_yau = System.Convert.ToInt32(m_messageExt.Param2);
+				int nIsUseCur = System.Convert.ToInt32(m_messageExt.Param2);
 				
 				// Param2 equal to 1 is passed to LoadMap as true. Param1 is the map id.
-				bool bzoomin_pitch_yaw = zoomin_pitch_yau == 1?true:false;
-				KSCommonAPI.Instance.LoadMap( m_messageExt.Param1, bzoomin_pitch_yaw );
+				bool IsUseCur = nIsUseCur == 1?true:false;
+				KSCommonAPI.Instance.LoadMap( m_messageExt.Param1, IsUseCur );
 			}
 			catch
 			{
@@ -1200,8 +1200,8 @@ public class KSAndroidPluginManager : MonoBehaviour
 			KSUtilAPI.Log("showUXById msg : " + Msg.message);
 			try
 			{
-				int nDate = System.Convert.ToInt32(m_messageExt.Param1);
-				bool bView = nDate == 1?true:false;
+				int nView = System.Convert.ToInt32(m_messageExt.Param1);
+				bool bView = nView == 1?true:false;
 				KSCommonAPI.Instance.showUXByID( bView, m_messageExt.Param2 );
 			}
 			catch
@@ -1669,7 +1669,6 @@ public class KSAndroidPluginManager : MonoBehaviour
 		if (KSUtilAPI.s_bStandalonetest)
 			return;
 		
-		int updown = iUp;
 		if (Application.platform == RuntimePlatform.WindowsEditor)
 			return;
 		
@@ -1680,7 +1679,7 @@ public class KSAndroidPluginManager : MonoBehaviour
 		Vector3 targetPos = KSTouchControl.Instance.GetTargetCameraPos();
 		Vector3 realPos = KSTouchControl.Instance.GetRealCameraPos();
 		
-		curActivity.Call("callback_onTouch", new object[] { updown, 
+		curActivity.Call("callback_onTouch", new object[] { iUp, 
 															fpitch,fyaw,fzoom,
 															targetPos.x,targetPos.y,targetPos.z,
 															realPos.x,realPos.y,realPos.z });
