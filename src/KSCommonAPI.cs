@@ -29,9 +29,9 @@ public class PathWorkSpace
 			// its folders still attached and will not match.
 			var split = it.Split('/');
 			string filename = split[split.Length-1];
-			var str = System.IO.Path.GetFileNameWithoutExtension(filename);
+			var bare_name = System.IO.Path.GetFileNameWithoutExtension(filename);
 
-			if( map_id == str )
+			if( map_id == bare_name )
 			{
 				return it;
 			}
@@ -48,9 +48,9 @@ public class PathWorkSpace
 		{
 			var split = it.Split('/');
 			string filename = split[split.Length-1];
-			var str = System.IO.Path.GetFileNameWithoutExtension(filename);
+			var bare_name = System.IO.Path.GetFileNameWithoutExtension(filename);
 			
-			if( ux_id == str )
+			if( ux_id == bare_name )
 			{
 				return it;
 			}
@@ -673,9 +673,9 @@ public class KSCommonAPI : MonoBehaviour
 	/// ux_id may hold several ids separated by commas, as the editor sample passes four pad ids in
 	/// one string.
 	/// </summary>
-	public void showUXByID(bool visiblity, string ux_id)
+	public void showUXByID(bool visibility, string ux_id)
 	{
-		UXEditorManager.Instance.showUXByID(visiblity, ux_id);
+		UXEditorManager.Instance.showUXByID(visibility, ux_id);
 	}
 
 	#endregion
