@@ -168,8 +168,7 @@ public class KSMain : MonoBehaviour {
     /// </summary>
     void BuildPath( string scene_path )
     {
-        string[] parse_path = null;
-        parse_path = scene_path.Split ('/');
+        string[] parse_path = scene_path.Split ('/');
         string map_id = parse_path [parse_path.Length - 2];
         
         // Rebuilt on every load so object paths follow the current map, even though the project
@@ -562,8 +561,8 @@ public class KSMain : MonoBehaviour {
     
     public void setColorTextDynamicPOI( string id, string txcolor)
     {
-        Color txcolor_ = KSUtilAPI.HexToColor (txcolor);
-        KSSingleton<KSDynamicPOI>.Instance.setColorTextDynamicPOI ( id, txcolor_);
+        Color txcolor_rgb = KSUtilAPI.HexToColor (txcolor);
+        KSSingleton<KSDynamicPOI>.Instance.setColorTextDynamicPOI ( id, txcolor_rgb);
     }
 
     public void showDynamicPoi(bool show, string poi_id)
@@ -584,9 +583,9 @@ public class KSMain : MonoBehaviour {
     public void setTypeDynamicPoi(string id, string type )
     {
         // The id may be a comma-separated list. Each entry gets the same type.
-        string[] _id = id.Split (',');
-        foreach (string __id in _id) {
-            KSSingleton<KSDynamicPOI>.Instance.setTypeDynamicPoi (__id, type);
+        string[] ids = id.Split (',');
+        foreach (string each_id in ids) {
+            KSSingleton<KSDynamicPOI>.Instance.setTypeDynamicPoi (each_id, type);
         }
     }
     
@@ -597,16 +596,16 @@ public class KSMain : MonoBehaviour {
     
     public void setTypePoi(string id, string type)
     {
-        string[] _id = id.Split (',');
-        foreach (string __id in _id) {
-            KSSingleton<KSPOIIcon>.Instance.setTypePoi (__id,type);
+        string[] ids = id.Split (',');
+        foreach (string each_id in ids) {
+            KSSingleton<KSPOIIcon>.Instance.setTypePoi (each_id,type);
         }
     }
     
     public void setColorTextPOI( string text_color )
     {
-        Color txcolor_ = KSUtilAPI.HexToColor (text_color);
-        KSSingleton<KSPOIIcon>.Instance.setColorTextPOI (txcolor_);
+        Color text_color_rgb = KSUtilAPI.HexToColor (text_color);
+        KSSingleton<KSPOIIcon>.Instance.setColorTextPOI (text_color_rgb);
     }
 
     /// <summary>
