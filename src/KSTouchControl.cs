@@ -130,9 +130,9 @@ public class KSTouchControl : MonoBehaviour {
 		float norm 				= ( m_distance_Cur - m_MinDistance )/( m_MaxDistance - m_MinDistance );
 		// The eased value is what places the camera, so the stored distance works like a zoom
 		// setting rather than a literal distance.
-		float temp_distanct 	= easeInCubic ( m_MinDistance, m_MaxDistance, norm );
+		float eased_distance 	= easeInCubic ( m_MinDistance, m_MaxDistance, norm );
 
-		Vector3 negDistance 	= new Vector3 ( 0.0f, 0.0f, -temp_distanct );
+		Vector3 negDistance 	= new Vector3 ( 0.0f, 0.0f, -eased_distance );
 		Vector3 position 		= rotation * negDistance + orbitVector.transform.position;	
 
 		// Keeps the camera at least 2 units above y = 0 however low the pitch and however far the
@@ -339,13 +339,13 @@ public class KSTouchControl : MonoBehaviour {
 								Vector2 vPrePos0	= touch0 - Input.GetTouch ( 0 ).deltaPosition;
 								Vector2 vPrePos1	= touch1 - Input.GetTouch ( 1 ).deltaPosition;
 								
-								float vPreDis		= (vPrePos0 - vPrePos1).magnitude;
-								float vDis			= ( touch0 - touch1 ).magnitude;
+								float fPreDis		= (vPrePos0 - vPrePos1).magnitude;
+								float fDis			= ( touch0 - touch1 ).magnitude;
 								
 								// A positive value means the fingers moved closer this frame.
 								// Adding it to m_distance moves the camera out, so pinching in
 								// zooms out.
-								float zoom_delta	= ( vPreDis - vDis ) * acce_factor;
+								float zoom_delta	= ( fPreDis - fDis ) * acce_factor;
 								
 								//< Rot	
 								Vector2		vCenterPos			= touch1;
@@ -527,12 +527,12 @@ public class KSTouchControl : MonoBehaviour {
 		// pulled back here.
 		rotationYAxis 		= Mathf.Clamp ( rotationYAxis, yMinLimit, yMaxLimit );
 		rotationXAxis_Cur 	= Mathf.Lerp ( rotationXAxis_Cur, rotationXAxis, Time.deltaTime * m_smoothSpeed );
-		Quaternion temp_rot_0 			= Quaternion.Euler ( rotationYAxis, rotationXAxis_Cur, 0f );
+		Quaternion target_rot 			= Quaternion.Euler ( rotationYAxis, rotationXAxis_Cur, 0f );
 
 		// The rotation is smoothed twice, with the yaw lerp above and this slerp toward the
 		// target. The factor deltaTime * 22.5 exceeds 1 below about 22 fps, and both calls clamp t
 		// to 1, so the camera then snaps to the target.
-		Quaternion rotation = Quaternion.Slerp(transform.rotation, temp_rot_0, Time.deltaTime * m_smoothSpeed);
+		Quaternion rotation = Quaternion.Slerp(transform.rotation, target_rot, Time.deltaTime * m_smoothSpeed);
 
 		// Every zoom source writes m_distance unclamped (pinch, UpdateZoom, SetCameraZoom,
 		// SetPanningDelta). This per-frame clamp is the only place the range is enforced.
@@ -543,8 +543,8 @@ public class KSTouchControl : MonoBehaviour {
 		// after init does not jump.
 		float norm 			= ( m_distance_Cur - m_MinDistance )/( m_MaxDistance - m_MinDistance);
 
-		float temp_distanct = easeInCubic ( m_MinDistance, m_MaxDistance, norm );
-		Vector3 negDistance = new Vector3 ( 0.0f, 0.0f, -temp_distanct );
+		float eased_distance = easeInCubic ( m_MinDistance, m_MaxDistance, norm );
+		Vector3 negDistance = new Vector3 ( 0.0f, 0.0f, -eased_distance );
 		Vector3 position 	= rotation * negDistance + orbitVector.transform.position;	
 
 		if ( position.y < 2.0f )
@@ -567,11 +567,11 @@ public class KSTouchControl : MonoBehaviour {
 
 	public void Update_Axis_Plane()
 	{
-		Plane m_plane;
+		Plane plane;
 		float distance = 0;
 		Ray ray = UnityEngine.Camera.main.ScreenPointToRay(UnityEngine.Input.GetTouch(0).position);
-		m_plane = new Plane(Vector3.up, m_vStartOrbitVector);
-		if( m_plane.Raycast( ray, out distance) )
+		plane = new Plane(Vector3.up, m_vStartOrbitVector);
+		if( plane.Raycast( ray, out distance) )
 		{
 			Vector3 start = m_vOffset - ray.GetPoint(distance);
 			orbitVector.transform.position = start;
@@ -580,11 +580,11 @@ public class KSTouchControl : MonoBehaviour {
 
 	private void Panning_DownEX()
 	{
-		Plane m_plane;
+		Plane plane;
 		float distance = 0;
 		Ray ray = UnityEngine.Camera.main.ScreenPointToRay(UnityEngine.Input.GetTouch(0).position);
-		m_plane = new Plane(Vector3.up, orbitVector.transform.position);
-		if (m_plane.Raycast(ray, out distance))
+		plane = new Plane(Vector3.up, orbitVector.transform.position);
+		if (plane.Raycast(ray, out distance))
 		{
 			Vector3 start = ray.GetPoint(distance); 
 			m_vOffset = start;
@@ -616,13 +616,13 @@ public class KSTouchControl : MonoBehaviour {
 		// The clamp is the world bounds, since center ± half-extent equals min and max. Only x and
 		// z are limited.
 		float width 			= (b.max.x - b.min.x)/2;
-		float lengh 			= (b.max.z - b.min.z)/2;
+		float length 			= (b.max.z - b.min.z)/2;
 
 		float minX				= b.center.x - width;
 		float maxX				= b.center.x + width;
 
-		float minZ				= b.center.z - lengh;
-		float maxZ				= b.center.z + lengh;
+		float minZ				= b.center.z - length;
+		float maxZ				= b.center.z + length;
 
 		if(vNewPos.x < minX)
 			vNewPos.x = minX;
@@ -643,16 +643,16 @@ public class KSTouchControl : MonoBehaviour {
 		// ground. A full-screen drag moves the pivot 120 units.
 		if(rotationYAxis<30)
 		{
-			float test = 120;
+			float drag_scale = 120;
 			Vector3 offset = UnityEngine.Camera.main.ScreenToViewportPoint(vTouchPos-vPos);
-			Vector3 dir01 = UnityEngine.Camera.main.transform.TransformDirection(Vector3.forward);
-			dir01.y = 0;
-			dir01.Normalize();
-			Vector3 dir02 = UnityEngine.Camera.main.transform.TransformDirection(Vector3.right);
-			dir02.y = 0;
-			dir02.Normalize();
-			Vector3 vTemp = dir01*-offset.y + dir02*-offset.x;
-			vTemp *= test;
+			Vector3 forward_flat = UnityEngine.Camera.main.transform.TransformDirection(Vector3.forward);
+			forward_flat.y = 0;
+			forward_flat.Normalize();
+			Vector3 right_flat = UnityEngine.Camera.main.transform.TransformDirection(Vector3.right);
+			right_flat.y = 0;
+			right_flat.Normalize();
+			Vector3 vTemp = forward_flat*-offset.y + right_flat*-offset.x;
+			vTemp *= drag_scale;
 			vNewPos			= vOrig_OrbitVector + vTemp;
 		}
 		else
@@ -671,13 +671,13 @@ public class KSTouchControl : MonoBehaviour {
 
 		Bounds b 				= KSMain.Instance.GetWorldBound(); 
 		float width 			= (b.max.x - b.min.x)/2;
-		float lengh 			= (b.max.z - b.min.z)/2;
+		float length 			= (b.max.z - b.min.z)/2;
 		
 		float minX				= b.center.x - width;
 		float maxX				= b.center.x + width;
 		
-		float minZ				= b.center.z - lengh;
-		float maxZ				= b.center.z + lengh;
+		float minZ				= b.center.z - length;
+		float maxZ				= b.center.z + length;
 		
 		if(vNewPos.x < minX)
 			vNewPos.x = minX;
@@ -706,13 +706,13 @@ public class KSTouchControl : MonoBehaviour {
 
 		Bounds b 				= KSMain.Instance.GetWorldBound(); 
 		float width 			= (b.max.x - b.min.x)/1;
-		float lengh 			= (b.max.z - b.min.z)/1;
+		float length 			= (b.max.z - b.min.z)/1;
 
 		float minX				= b.center.x - width;
 		float maxX				= b.center.x + width;
 
-		float minZ				= b.center.z - lengh;
-		float maxZ				= b.center.z + lengh;
+		float minZ				= b.center.z - length;
+		float maxZ				= b.center.z + length;
 
 		if(vNewPos.x < minX)
 			vNewPos.x = minX;
@@ -939,19 +939,19 @@ public class KSTouchControl : MonoBehaviour {
 		// pivot and where the camera-to-pivot ray meets the ground. The pivot is then flattened to
 		// y = 0.
 		if ( m_vCashVector3.y < 0.0f ) {
-			Plane m_plane 	= new Plane ( Vector3.up, Vector3.zero );
+			Plane plane 	= new Plane ( Vector3.up, Vector3.zero );
 			float distance;
 
 			Ray ray;
 			ray 			= new Ray ();
 			ray.origin 		= transform.position;
-			Vector3 worldPos= orbitVector.transform.position - transform.position;
-			worldPos.Normalize ();
-			ray.direction 	= worldPos;
-			if( m_plane.Raycast( ray, out distance) )
+			Vector3 to_pivot= orbitVector.transform.position - transform.position;
+			to_pivot.Normalize ();
+			ray.direction 	= to_pivot;
+			if( plane.Raycast( ray, out distance) )
 			{
-				Vector3 hit_position = ray.GetPoint(distance);
-				float slant_distance = Vector3.Distance ( hit_position, orbitVector.transform.position );
+				Vector3 ground_point = ray.GetPoint(distance);
+				float slant_distance = Vector3.Distance ( ground_point, orbitVector.transform.position );
 				
 				m_distance -= slant_distance;
 			
