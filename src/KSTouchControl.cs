@@ -119,8 +119,7 @@ public class KSTouchControl : MonoBehaviour {
 		rotationYAxis 		= Mathf.Clamp ( rotationYAxis, yMinLimit, yMaxLimit );
 		rotationXAxis_Cur	= rotationXAxis;
 		
-		Quaternion temp_rot_0 	= Quaternion.Euler ( rotationYAxis, rotationXAxis_Cur, 0f );
-		Quaternion rotation 	= temp_rot_0;
+		Quaternion rotation 	= Quaternion.Euler ( rotationYAxis, rotationXAxis_Cur, 0f );
 		
 		m_distance 				= Mathf.Clamp 		( m_distance, m_MinDistance, m_MaxDistance );
 		m_distance_Cur			= m_distance;
@@ -231,7 +230,7 @@ public class KSTouchControl : MonoBehaviour {
 
 						// The tap tolerance square scales with screen width: 30 px at 720 px wide,
 						// 60 px at 1440 px wide. Its size is set first, so the center lands on the touch.
-						float size			= ( (float)Screen.width / 720.0f ) * 30.0f;
+						float size			= ( Screen.width / 720.0f ) * 30.0f;
 						m_rtPickBound.width	= size;
 						m_rtPickBound.height= size;
 
@@ -573,8 +572,7 @@ public class KSTouchControl : MonoBehaviour {
 		plane = new Plane(Vector3.up, m_vStartOrbitVector);
 		if( plane.Raycast( ray, out distance) )
 		{
-			Vector3 start = m_vOffset - ray.GetPoint(distance);
-			orbitVector.transform.position = start;
+			orbitVector.transform.position = m_vOffset - ray.GetPoint(distance);
 		}
 	}
 
@@ -586,8 +584,7 @@ public class KSTouchControl : MonoBehaviour {
 		plane = new Plane(Vector3.up, orbitVector.transform.position);
 		if (plane.Raycast(ray, out distance))
 		{
-			Vector3 start = ray.GetPoint(distance); 
-			m_vOffset = start;
+			m_vOffset = ray.GetPoint(distance);
 
 		}
 		m_vStartOrbitVector = orbitVector.transform.position;
