@@ -33,8 +33,8 @@ public static class KSUtilAPI {
 
         Bounds ButtonBound = NGUIMath.CalculateRelativeWidgetBounds(UICamera.FindCameraForLayer (layerID).transform, obj.transform);
 
-        GameObject ResultGameObj = obj.transform.parent.gameObject;
-        Vector3 vfpos = ResultGameObj.transform.localPosition;
+        GameObject ParentGameObj = obj.transform.parent.gameObject;
+        Vector3 vfpos = ParentGameObj.transform.localPosition;
 
         float w2 = ButtonBound.size.x;
         float h2 = ButtonBound.size.y;
@@ -60,8 +60,8 @@ public static class KSUtilAPI {
         float scaleW = W/(float)r720;
         float scaleH = H/(float)r1280;
 
-        GameObject ResultGameObj = obj.transform.parent.gameObject;
-        Vector3 vfpos = ResultGameObj.transform.localPosition;
+        GameObject ParentGameObj = obj.transform.parent.gameObject;
+        Vector3 vfpos = ParentGameObj.transform.localPosition;
 
         Bounds ButtonBound = NGUIMath.CalculateRelativeWidgetBounds(UICamera.FindCameraForLayer (layerID).transform, obj.transform);
 
@@ -78,7 +78,7 @@ public static class KSUtilAPI {
     //screen space -> NGUI 로컬 공간으로 변환 해주는 코드
 	public static Vector3 GetScreenToNGuiSpace(Vector3 pos, Transform localSpace, Camera cameraNGUI)
 	{
-		// Make sure the requested coordinates areity 
+		// Make sure the requested coordinates are within the viewport
 		pos.x = Mathf.Clamp01( pos.x / cameraNGUI.pixelWidth );
 		pos.y = Mathf.Clamp01( pos.y / cameraNGUI.pixelHeight );
 
