@@ -77,29 +77,29 @@ public static class KSFileUtilAPI  {
         if (File.Exists(path))
         {
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-            List<string> tempVer = new List<string>();
+            List<string> lines = new List<string>();
 
-            int curVerCount = 0;
+            int lineCount = 0;
             {
                 using (StreamReader reader = new StreamReader(fileStream))
                 {
                     while (reader.Peek() >= 0)
                     {
-                        tempVer.Add(reader.ReadLine());
-                        curVerCount++;
+                        lines.Add(reader.ReadLine());
+                        lineCount++;
                     }
                     reader.Close();
                 }
             }
 
-            string[] resVer = new string[curVerCount];
+            string[] result = new string[lineCount];
 
-            for(int j = 0; j < curVerCount; j++)
+            for(int j = 0; j < lineCount; j++)
             {
-                resVer[j] = tempVer[j];
+                result[j] = lines[j];
             }
 
-            return resVer;
+            return result;
         }
         return null;
     }
