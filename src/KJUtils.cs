@@ -28,7 +28,7 @@ public static class KJUtils
     {
         // The parent is set before the local values so they apply relative to it; with no parent
         // they are world values.
-        GameObject gGameObj = (GameObject)Object.Instantiate(gPrefab);
+        GameObject gGameObj = Object.Instantiate(gPrefab);
         if (tParent != null)
         {
             gGameObj.transform.parent = tParent;
@@ -51,8 +51,7 @@ public static class KJUtils
     /// </summary>
     public static long ConvertToTimestamp(System.DateTime value)
     {
-        long result = (long)(value - Epoch).TotalMilliseconds;
-        return result;
+        return (long)(value - Epoch).TotalMilliseconds;
     }
 
     /// <summary>
