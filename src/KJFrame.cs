@@ -127,7 +127,7 @@ public class KJFrame : MonoBehaviour {
 				break;
 			case UXStretchType.HORIZONTAL:
 				{
-					m_Info.size.width = (int)Screen.width;
+					m_Info.size.width = Screen.width;
 					m_Texture.width = m_Info.size.width;
 
 					m_Texture.height = m_Info.size.height;
@@ -139,16 +139,16 @@ public class KJFrame : MonoBehaviour {
 				{
 					m_Texture.width = m_Info.size.width;
 
-					m_Info.size.height = (int)Screen.height;
+					m_Info.size.height = Screen.height;
 
 					m_Texture.height = m_Info.size.height;
 				}
 				break;
 			case UXStretchType.BOTH:
 				{
-					m_Info.size.width = (int)Screen.width;
+					m_Info.size.width = Screen.width;
 					m_Texture.width = m_Info.size.width;
-					m_Info.size.height = (int)Screen.height;
+					m_Info.size.height = Screen.height;
 					m_Texture.height = m_Info.size.height;
 				}
 				break;
