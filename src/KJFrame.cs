@@ -31,12 +31,12 @@ public class KJFrame : MonoBehaviour {
 		}
 
 		string filepath = KSMain.Instance.s_Path_UX + fileName;
-		byte[] value = KSFileUtilAPI.readByteFromFile(filepath);
+		byte[] bytes = KSFileUtilAPI.readByteFromFile(filepath);
 
 		// LoadImage resizes the texture to the decoded image, so the 1x1 size is only a
 		// placeholder.
 		Texture2D tex = new Texture2D( 1, 1, TextureFormat.ARGB32, false );
-		bool validLoad = tex.LoadImage( value );
+		bool validLoad = tex.LoadImage( bytes );
 		if( false == validLoad )
 		{
 			Destroy( tex );
