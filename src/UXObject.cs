@@ -93,8 +93,6 @@ public class UXButton : UXObject
     /// </summary>
     public UXEvent GetEvent(UXEventType type)
     {
-        UXEvent retEvent = null;
-
         int nSize = events.Count;
         for (int i = 0; i < nSize; ++i)
         {
@@ -104,7 +102,7 @@ public class UXButton : UXObject
             }
         }
 
-        return retEvent;
+        return null;
     }
 }
 
