@@ -16,7 +16,6 @@ public class UXItem : MonoBehaviour {
 	/// <param name="info">Info.</param>
 	public static GameObject CreateItem(UXObject info)
 	{
-		GameObject obj = null;
 		// Any type not listed returns null, so callers must handle a null object.
 		switch(info.type)
 		{
@@ -33,7 +32,7 @@ public class UXItem : MonoBehaviour {
 		default:
 			break;
 		}
-		return obj;
+		return null;
 	}
 	/// <summary>
 	/// Searchs the parent.
