@@ -432,8 +432,8 @@ public class UXItem : MonoBehaviour {
 		frame.m_Type = frameInfo.frameType;
 		Extensions.SetLocalPositionX(frame.transform , frameInfo.pos.posX);
 		Extensions.SetLocalPositionY(frame.transform , frameInfo.pos.posY);
-		frame.m_Texture.width = (int)frameInfo.size.width;
-		frame.m_Texture.height = (int)frameInfo.size.height;
+		frame.m_Texture.width = frameInfo.size.width;
+		frame.m_Texture.height = frameInfo.size.height;
 		frame.m_bgColor = frameInfo.bgColor;
 		
 		
