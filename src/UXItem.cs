@@ -176,11 +176,11 @@ public class UXItem : MonoBehaviour {
 			obj.transform.localPosition = new Vector3(ux.pos.posX, ux.pos.posY , 0);
 
 			KJFrame frame = item.m_Background;
-			KJButton button1 = item.m_LabelButton ;
-			KJButton button2 = item.m_ImageButton ;
+			KJButton labelButton = item.m_LabelButton ;
+			KJButton imageButton = item.m_ImageButton ;
 			SetFrame(frame, ux.background);
-			SetButton(button1, ux.labelButton);
-			SetButton(button2, ux.imageButton);
+			SetButton(labelButton, ux.labelButton);
+			SetButton(imageButton, ux.imageButton);
 		
 			
 			info.SetInfo(ux);
