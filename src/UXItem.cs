@@ -41,9 +41,9 @@ public class UXItem : MonoBehaviour {
 	/// <param name="ux">Ux.</param>
 	public static Transform SearchParent(UXObject ux,ref GameObject objParent)
 	{
-		// Anchor 0 is the default parent, used for anchor C, for a null ux, and when a parent id
+		// The CENTER anchor is the default parent, used for CENTER, for a null ux, and when a parent id
 		// finds nothing.
-		Transform parent = UXEditorManager.Instance.m_Anchor[0].transform;
+		Transform parent = UXEditorManager.Instance.m_Anchor[(int)UXAnchorType.CENTER].transform;
 		
 		// With a null ux the parent comes from the current selection, so the id lookup below never
 		// runs for new defaults.
