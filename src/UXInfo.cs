@@ -123,10 +123,10 @@ public class UXInfo : MonoBehaviour {
 
                     // TextAlign sits one below NGUI's alignment (Left is 1), as UXItem.CreateLabel
                     // reads it back; zero (Automatic) or less becomes LEFT.
-                    int nResult = (int)label.alignment;
-                    if (nResult > 0)
+                    int nAlign = (int)label.alignment;
+                    if (nAlign > 0)
                     {
-                        retLabel.textAlign = (TextAlign)(nResult - 1);
+                        retLabel.textAlign = (TextAlign)(nAlign - 1);
                     }
                     else
                     {
