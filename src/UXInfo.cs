@@ -177,32 +177,32 @@ public class UXInfo : MonoBehaviour {
 
             case UXType.LISTITEM:
             {
-                UXListItem retList = new UXListItem();
-                retList.name = gameObject.name;
-                retList.id = string.Format("ListItem_{0}", KJUtils.ConvertToTimestamp());
+                UXListItem retListItem = new UXListItem();
+                retListItem.name = gameObject.name;
+                retListItem.id = string.Format("ListItem_{0}", KJUtils.ConvertToTimestamp());
 
                 ListControlItem item = GetComponent<ListControlItem>();
 
                 if (item != null)
                 {
-                    retList.size.width = item.m_Background.m_Texture.width;
-                    retList.size.height = item.m_Background.m_Texture.height;
+                    retListItem.size.width = item.m_Background.m_Texture.width;
+                    retListItem.size.height = item.m_Background.m_Texture.height;
 
-                    retList.pos.posX = (int)transform.localPosition.x;
-                    retList.pos.posY = (int)transform.localPosition.y;
+                    retListItem.pos.posX = (int)transform.localPosition.x;
+                    retListItem.pos.posY = (int)transform.localPosition.y;
 
                     // The background and both buttons take the item's id as parent.
-                    UXFrame retFrame = CreateUXFrame( item.m_Background, retList.id );
-					retList.background = retFrame;
+                    UXFrame retFrame = CreateUXFrame( item.m_Background, retListItem.id );
+					retListItem.background = retFrame;
 
-					UXButton retLabelButton = CreateUXButton( item.m_LabelButton , retList.id);
-					retList.labelButton = retLabelButton;
+					UXButton retLabelButton = CreateUXButton( item.m_LabelButton , retListItem.id);
+					retListItem.labelButton = retLabelButton;
 
-					UXButton retImageButton = CreateUXButton( item.m_ImageButton , retList.id);
-					retList.imageButton = retImageButton;
+					UXButton retImageButton = CreateUXButton( item.m_ImageButton , retListItem.id);
+					retListItem.imageButton = retImageButton;
                 }
 
-                m_Info = retList;
+                m_Info = retListItem;
             }
             break;
         }
