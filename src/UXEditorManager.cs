@@ -40,22 +40,22 @@ public class UXEditorManager : MonoBehaviour
 
             // A null id throws here, since Dictionary keys cannot be null.
             if (m_Dict.ContainsKey(ux.id)) continue;
-            GameObject parentObj = UXItem.CreateItem(ux);
-            if (parentObj == null) continue;
-            m_Dict.Add(list[i].id, parentObj);
+            GameObject uxGameObject = UXItem.CreateItem(ux);
+            if (uxGameObject == null) continue;
+            m_Dict.Add(list[i].id, uxGameObject);
 
             KSUtilAPI.Log("UXEditorManager LoadUXObject ux id = : " + list[i].id );
             
-            m_UXList.Add(parentObj);
+            m_UXList.Add(uxGameObject);
 
             if ( Application.platform == RuntimePlatform.WindowsEditor )
             {
-                parentObj.SetActive(false);
+                uxGameObject.SetActive(false);
                 SetShow( list[i].id, false );
 			}
 			else
 			{
-                parentObj.SetActive(false);
+                uxGameObject.SetActive(false);
                 SetShow( list[i].id, false );
 			}
         }
