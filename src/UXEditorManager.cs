@@ -241,10 +241,10 @@ public class UXEditorManager : MonoBehaviour
             GameObject go = m_Dict[uid].gameObject;
 
             UXInfo info = go.GetComponent<UXInfo>();
-            UXObject owner = info.GetInfo();
+            UXObject uxInfo = info.GetInfo();
 
             // Button objects must carry KJButton, or this throws.
-            if (owner.type == UXType.BUTTON)
+            if (uxInfo.type == UXType.BUTTON)
             {
                 KJButton button = go.gameObject.GetComponent<KJButton>();
                 if( bShow )
@@ -339,15 +339,15 @@ public class UXEditorManager : MonoBehaviour
 			GameObject go = m_Dict[ux_id].gameObject;
 			
 			UXInfo info = go.GetComponent<UXInfo>();
-			UXObject owner = info.GetInfo();
+			UXObject uxInfo = info.GetInfo();
 			
-			if (owner.type == UXType.BUTTON)
+			if (uxInfo.type == UXType.BUTTON)
 			{
 				KJButton button = go.gameObject.GetComponent<KJButton>();
 				button.m_Label.text = ux_text;
-				((UXButton)owner).label.text = ux_text;
+				((UXButton)uxInfo).label.text = ux_text;
 			}
-			if( owner.type == UXType.LABEL )
+			if( uxInfo.type == UXType.LABEL )
 			{
 				UILabel label = go.gameObject.GetComponent<UILabel>();
 				label.text = ux_text;
