@@ -31,12 +31,12 @@ public class KJFrame : MonoBehaviour {
 		}
 
 		string filepath = KSMain.Instance.s_Path_UX + fileName;
-		byte[] value = KSFileUtilAPI.readByteFromFile(filepath);
+		byte[] bytes = KSFileUtilAPI.readByteFromFile(filepath);
 
 		// LoadImage resizes the texture to the decoded image, so the 1x1 size is only a
 		// placeholder.
 		Texture2D tex = new Texture2D( 1, 1, TextureFormat.ARGB32, false );
-		bool validLoad = tex.LoadImage( value );
+		bool validLoad = tex.LoadImage( bytes );
 		if( false == validLoad )
 		{
 			Destroy( tex );
@@ -127,7 +127,7 @@ public class KJFrame : MonoBehaviour {
 				break;
 			case UXStretchType.HORIZONTAL:
 				{
-					m_Info.size.width = (int)Screen.width;
+					m_Info.size.width = Screen.width;
 					m_Texture.width = m_Info.size.width;
 
 					m_Texture.height = m_Info.size.height;
@@ -139,16 +139,16 @@ public class KJFrame : MonoBehaviour {
 				{
 					m_Texture.width = m_Info.size.width;
 
-					m_Info.size.height = (int)Screen.height;
+					m_Info.size.height = Screen.height;
 
 					m_Texture.height = m_Info.size.height;
 				}
 				break;
 			case UXStretchType.BOTH:
 				{
-					m_Info.size.width = (int)Screen.width;
+					m_Info.size.width = Screen.width;
 					m_Texture.width = m_Info.size.width;
-					m_Info.size.height = (int)Screen.height;
+					m_Info.size.height = Screen.height;
 					m_Texture.height = m_Info.size.height;
 				}
 				break;

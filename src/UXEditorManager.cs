@@ -40,22 +40,22 @@ public class UXEditorManager : MonoBehaviour
 
             // A null id throws here, since Dictionary keys cannot be null.
             if (m_Dict.ContainsKey(ux.id)) continue;
-            GameObject parentObj = UXItem.CreateItem(ux);
-            if (parentObj == null) continue;
-            m_Dict.Add(list[i].id, parentObj);
+            GameObject uxGameObject = UXItem.CreateItem(ux);
+            if (uxGameObject == null) continue;
+            m_Dict.Add(list[i].id, uxGameObject);
 
             KSUtilAPI.Log("UXEditorManager LoadUXObject ux id = : " + list[i].id );
             
-            m_UXList.Add(parentObj);
+            m_UXList.Add(uxGameObject);
 
             if ( Application.platform == RuntimePlatform.WindowsEditor )
             {
-                parentObj.SetActive(false);
+                uxGameObject.SetActive(false);
                 SetShow( list[i].id, false );
 			}
 			else
 			{
-                parentObj.SetActive(false);
+                uxGameObject.SetActive(false);
                 SetShow( list[i].id, false );
 			}
         }
@@ -241,10 +241,10 @@ public class UXEditorManager : MonoBehaviour
             GameObject go = m_Dict[uid].gameObject;
 
             UXInfo info = go.GetComponent<UXInfo>();
-            UXObject owner = info.GetInfo();
+            UXObject uxInfo = info.GetInfo();
 
             // Button objects must carry KJButton, or this throws.
-            if (owner.type == UXType.BUTTON)
+            if (uxInfo.type == UXType.BUTTON)
             {
                 KJButton button = go.gameObject.GetComponent<KJButton>();
                 if( bShow )
@@ -339,15 +339,15 @@ public class UXEditorManager : MonoBehaviour
 			GameObject go = m_Dict[ux_id].gameObject;
 			
 			UXInfo info = go.GetComponent<UXInfo>();
-			UXObject owner = info.GetInfo();
+			UXObject uxInfo = info.GetInfo();
 			
-			if (owner.type == UXType.BUTTON)
+			if (uxInfo.type == UXType.BUTTON)
 			{
 				KJButton button = go.gameObject.GetComponent<KJButton>();
 				button.m_Label.text = ux_text;
-				((UXButton)owner).label.text = ux_text;
+				((UXButton)uxInfo).label.text = ux_text;
 			}
-			if( owner.type == UXType.LABEL )
+			if( uxInfo.type == UXType.LABEL )
 			{
 				UILabel label = go.gameObject.GetComponent<UILabel>();
 				label.text = ux_text;

@@ -16,7 +16,6 @@ public class UXItem : MonoBehaviour {
 	/// <param name="info">Info.</param>
 	public static GameObject CreateItem(UXObject info)
 	{
-		GameObject obj = null;
 		// Any type not listed returns null, so callers must handle a null object.
 		switch(info.type)
 		{
@@ -33,7 +32,7 @@ public class UXItem : MonoBehaviour {
 		default:
 			break;
 		}
-		return obj;
+		return null;
 	}
 	/// <summary>
 	/// Searchs the parent.
@@ -42,9 +41,9 @@ public class UXItem : MonoBehaviour {
 	/// <param name="ux">Ux.</param>
 	public static Transform SearchParent(UXObject ux,ref GameObject objParent)
 	{
-		// Anchor 0 is the default parent, used for anchor C, for a null ux, and when a parent id
+		// The CENTER anchor is the default parent, used for CENTER, for a null ux, and when a parent id
 		// finds nothing.
-		Transform parent = UXEditorManager.Instance.m_Anchor[0].transform;
+		Transform parent = UXEditorManager.Instance.m_Anchor[(int)UXAnchorType.CENTER].transform;
 		
 		// With a null ux the parent comes from the current selection, so the id lookup below never
 		// runs for new defaults.
@@ -177,11 +176,11 @@ public class UXItem : MonoBehaviour {
 			obj.transform.localPosition = new Vector3(ux.pos.posX, ux.pos.posY , 0);
 
 			KJFrame frame = item.m_Background;
-			KJButton button1 = item.m_LabelButton ;
-			KJButton button2 = item.m_ImageButton ;
+			KJButton labelButton = item.m_LabelButton ;
+			KJButton imageButton = item.m_ImageButton ;
 			SetFrame(frame, ux.background);
-			SetButton(button1, ux.labelButton);
-			SetButton(button2, ux.imageButton);
+			SetButton(labelButton, ux.labelButton);
+			SetButton(imageButton, ux.imageButton);
 		
 			
 			info.SetInfo(ux);
@@ -433,8 +432,8 @@ public class UXItem : MonoBehaviour {
 		frame.m_Type = frameInfo.frameType;
 		Extensions.SetLocalPositionX(frame.transform , frameInfo.pos.posX);
 		Extensions.SetLocalPositionY(frame.transform , frameInfo.pos.posY);
-		frame.m_Texture.width = (int)frameInfo.size.width;
-		frame.m_Texture.height = (int)frameInfo.size.height;
+		frame.m_Texture.width = frameInfo.size.width;
+		frame.m_Texture.height = frameInfo.size.height;
 		frame.m_bgColor = frameInfo.bgColor;
 		
 		
