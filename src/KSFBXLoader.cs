@@ -202,14 +202,14 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 		int numMaterials = materials.Count;
 
 		for (int materialIndex = 0; materialIndex < numMaterials; materialIndex++) {
-			aiMaterial aiMaterial = materials[materialIndex] as aiMaterial;
+			aiMaterial aiMaterial = materials[materialIndex];
 			Material newMaterial = null;
 
             // Only the file name of the first diffuse texture is kept. For example "a\b\wall.jpg"
             // becomes "wall.jpg", which is then loaded from the scene resource folder.
             string name = aiMaterial.TextureDiffuse0;
 			string extension = Path.GetExtension(name);
-			name = name.ToString ().Replace("\\", "/");
+			name = name.Replace("\\", "/");
 			var array3 = name.Split('/');
 			name = array3 [array3.Length - 1];
 
@@ -274,8 +274,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 			}
 			else 
 			{
-                string key = name;
-                newMaterial = KSTextureSystem.Instance.GetMaterial(key);
+                newMaterial = KSTextureSystem.Instance.GetMaterial(name);
                 if(newMaterial == null)
                     newMaterial = new Material(Shader.Find("Diffuse"));
 			}
@@ -286,7 +285,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
                 // A copy, so two materials that share a texture keep their own name and colour.
                 newMaterial = new Material(newMaterial);
                 Color diffuse = aiMaterial.Diffuse.ToColor();
-                ((UnityEngine.Object)newMaterial).name = aiMaterial.MaterialName;
+                newMaterial.name = aiMaterial.MaterialName;
 
                 // Each diffuse channel is limited to 0..255 and scaled back to 0..1. For example a
                 // channel of 1.2 becomes 255, then 1.0. Alpha is left as imported.
@@ -303,11 +302,11 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
                 newMaterial.SetColor ("_Color", diffuse);
                 
                 // Add Cache List
-                m_ListMaterialCache.Add(((UnityEngine.Object)newMaterial).name);
+                m_ListMaterialCache.Add(newMaterial.name);
 
-                if(!m_DictMeterialInfo.ContainsKey(((UnityEngine.Object)newMaterial).name))
+                if(!m_DictMeterialInfo.ContainsKey(newMaterial.name))
                 {
-                    m_DictMeterialInfo.Add(((UnityEngine.Object)newMaterial).name, newMaterial);
+                    m_DictMeterialInfo.Add(newMaterial.name, newMaterial);
                 }
             }
         }
@@ -340,7 +339,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
      */
     private void CacheMeshes(aiMeshVector meshes) {
         for (int meshIndex = 0; meshIndex < meshes.Count; meshIndex++) {
-            aiMesh aMesh = meshes[meshIndex] as aiMesh;
+            aiMesh aMesh = meshes[meshIndex];
             MeshCashInfo meshCash = new MeshCashInfo();
 
             // Only triangle meshes get built geometry. Other types still get an empty entry so
@@ -365,7 +364,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
         aiVector3DVectorVector tex_coords = aMesh.mTextureCoords;
         // Only UV channel 0 is used. When the mesh has no coordinates the copy below still runs,
         // but the loop leaves the UVs at zero.
-        aiVector3DVector texCoords = (tex_coords != null ? tex_coords[0] as aiVector3DVector : null);
+        aiVector3DVector texCoords = (tex_coords != null ? tex_coords[0] : null);
 
         //load verts immediately
         float[] vertArray = new float[numVertices * 3];
@@ -491,7 +490,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 			for (int i = 0; i < numMeshes; i++ ) 
 			{
 				int meshIndex = (int)meshList[i];
-				aiMesh aMesh = scene.mMeshes[meshIndex] as aiMesh;
+				aiMesh aMesh = scene.mMeshes[meshIndex];
 				int materialIndex = (int)aMesh.mMaterialIndex;
 				// Scene mesh index and ListMeshCashInfo index must line up. CacheMeshes adds one
 				// entry per scene mesh in order.
