@@ -158,24 +158,24 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
 			Matrix4x4 rootMatrix = Matrix4x4.identity;
 			CreateNode (scene.mRootNode, rootMatrix, oRootObj);
 
-			Quaternion qqq = Quaternion.Euler (new Vector3 (0,0,0));
+			Quaternion noRotation = Quaternion.Euler (new Vector3 (0,0,0));
             // Assumes the root node produced at least one child. GetChild(0) throws on an empty
             // hierarchy.
-            GameObject bbb = oRootObj.transform.GetChild(0).transform.gameObject;
+            GameObject topChild = oRootObj.transform.GetChild(0).transform.gameObject;
 			// Multiplying by an identity rotation (Euler 0,0,0) leaves the rotation unchanged.
-			bbb.transform.rotation = bbb.transform.rotation * qqq;
+			topChild.transform.rotation = topChild.transform.rotation * noRotation;
 
-            Transform[] MyScalearray = bbb.GetComponentsInChildren<Transform> ();
-            foreach( Transform sca in MyScalearray){
+            Transform[] nodeTransforms = topChild.GetComponentsInChildren<Transform> ();
+            foreach( Transform nodeTransform in nodeTransforms){
 				// Any descendant that already carries the exact 0.001 scale is reset to 1. The
 				// whole model is then scaled once at the top child, so that factor is not applied
 				// twice.
-				if(sca.localScale == m_vCash_LocalScale_0001) {
-					sca.localScale = Vector3.one;
+				if(nodeTransform.localScale == m_vCash_LocalScale_0001) {
+					nodeTransform.localScale = Vector3.one;
 				}
             }
 
-            bbb.transform.localScale = new Vector3 (0.001f, 0.001f, 0.001f);
+            topChild.transform.localScale = new Vector3 (0.001f, 0.001f, 0.001f);
         }
 
         // Per-load mesh data and the material name list are dropped once the hierarchy is built.
@@ -210,8 +210,8 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
             string name = aiMaterial.TextureDiffuse0;
 			string extension = Path.GetExtension(name);
 			name = name.Replace("\\", "/");
-			var array3 = name.Split('/');
-			name = array3 [array3.Length - 1];
+			var pathParts = name.Split('/');
+			name = pathParts [pathParts.Length - 1];
 
             // Any material whose name contains "shadow" uses the shared shadow.png from the
             // resource folder, which CreateTexture puts in front of the name. The extension is
