@@ -238,7 +238,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 
 		KSUtilAPI.Log("addDynamicPoi : 09");
 
-        GameObject oText = UnityEngine.Object.Instantiate(m_oPOIResource) as GameObject;
+        GameObject oText = UnityEngine.Object.Instantiate(m_oPOIResource);
         oText.transform.parent = oNewObjectTextRoot.transform;
 		KSUtilAPI.Log("addDynamicPoi : 10");
 
@@ -332,7 +332,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 
         oPoiProp.vInitScale = vScale;
         oNewObject.AddComponent<MeshRenderer>();
-        oMeshFilter = (MeshFilter) oNewObject.AddComponent<MeshFilter>();
+        oMeshFilter = oNewObject.AddComponent<MeshFilter>();
 
 		KSUtilAPI.Log("addDynamicPoi : CreateDynamic 04");
 
