@@ -124,18 +124,18 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
         Mesh oMesh = new Mesh();
         Vector3[] vertices = new Vector3[4];
 
-        // vx must differ from ux or vy from uy. Otherwise dd below is zero and the vertices divide
-        // by it.
+        // vx must differ from ux or vy from uy. Otherwise longerHalf below is zero and the vertices
+        // divide by it.
         float width = vx - ux;
         float height = vy - uy;
         float halfWidth = width * 0.5f;
         float halfHeight = height * 0.5f;
         // The quad is normalised so its longer side spans 2 units. For example, a 64x32 rect gives
-        // halfWidth 32, halfHeight 16 and dd 32, so the x half-extent is 1 and the y half-extent
-        // is 0.5.
-        float dd = Mathf.Max(halfWidth, halfHeight);
-        float n_half_width = halfWidth / dd;
-		float n_half_height = halfHeight / dd;
+        // halfWidth 32, halfHeight 16 and longerHalf 32, so the x half-extent is 1 and the y
+        // half-extent is 0.5.
+        float longerHalf = Mathf.Max(halfWidth, halfHeight);
+        float n_half_width = halfWidth / longerHalf;
+		float n_half_height = halfHeight / longerHalf;
 
         // This is the "bottom" anchor. The quad hangs below the pivot, with y running from
         // -2*n_half_height up to 0, so the point marks its bottom-centre after the negative scale
@@ -245,9 +245,9 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 		// Vertical label offset is 0.2*min*(2/3). For example, min 32 gives 6.4 - 2.133 = 4.267.
 		// This matches the "bottom" case in setAnchor.
 		float min = Mathf.Min(width, height);
-		float t_x = 0.2f*min;
-		t_x = t_x - t_x/3f;
-        oText.transform.localPosition = new Vector3(-width * 0.1f - (width * 0.1f) * 0.03f, t_x, 0);
+		float labelY = 0.2f*min;
+		labelY = labelY - labelY/3f;
+        oText.transform.localPosition = new Vector3(-width * 0.1f - (width * 0.1f) * 0.03f, labelY, 0);
         // The label is mirrored to match the icon. Both are turned to face Vector3.back and then
         // flipped by a negative scale.
         oText.transform.localScale = -Vector3.one;
@@ -398,7 +398,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
                 Camera.main.transform.rotation * Vector3.up);
 
             // 현재 참조 카메라에서 구의 좌표까지의 거리
-            float kLeftDistance = m_CashPlane.GetDistanceToPoint(oGameObject.transform.position);
+            float planeDistance = m_CashPlane.GetDistanceToPoint(oGameObject.transform.position);
 
 			KSPOIProp prop = oGameObject.GetComponent<KSPOIProp>();
 
@@ -407,7 +407,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
             // For example, fov 60 gives 2*tan 30 ≈ 1.155, and depth 10 gives ≈ 11.55 visible
             // height. With aspect 1.5 the visible width is ≈ 17.32. Dividing by a camera_width of
             // 1080 gives ≈ 0.016 units per pixel.
-            float currentDistance = kLeftDistance*fieldOfViewNum;
+            float currentDistance = planeDistance*fieldOfViewNum;
             float realWidth = currentDistance*KSMain.Instance.camera_aspect;
             // The quad's longer side is 2 units, so the half factor makes it about widthByTexture
             // pixels on screen. A 64-pixel icon scales to ≈ 0.51.
@@ -427,7 +427,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
                 Camera.main.transform.rotation * Vector3.up);
 
             // 현재 참조 카메라에서 구의 좌표까지의 거리
-            float kLeftDistance = m_CashPlane.GetDistanceToPoint(oGameObject.transform.position);
+            float planeDistance = m_CashPlane.GetDistanceToPoint(oGameObject.transform.position);
 
             GameObject oChild = oGameObject.transform.GetChild(0).gameObject;
 
@@ -451,7 +451,7 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 			// All labels use a fixed 10-pixel basis, so text keeps the same screen size whatever
 			// the icon's size.
 			float dim = 10f;
-            float currentDistance = kLeftDistance*fieldOfViewNum;
+            float currentDistance = planeDistance*fieldOfViewNum;
             float realWidth = currentDistance*KSMain.Instance.camera_aspect;
             float viewportWidth = realWidth/
                     KSMain.Instance.camera_width*dim*0.5f;
@@ -598,23 +598,23 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 			float height = oPOIProp.m_height;
 			
 			float min = Mathf.Min(width, height);
-			float t_x = 0.2f*min;
+			float labelY = 0.2f*min;
 			
 			switch(anchor)
 			{
 			case "center":
 			case "CENTER":
-				// Centre offset is t_x*(1 - 1/3 - 1/2) = t_x/6. For example, min 32 gives 6.4/6 ≈
+				// Centre offset is labelY*(1 - 1/3 - 1/2) = labelY/6. For example, min 32 gives 6.4/6 ≈
 				// 1.07.
-				t_x = t_x - t_x/3f - t_x/2f;
+				labelY = labelY - labelY/3f - labelY/2f;
 				break;
 			case "bottom":
 			case "BOTTOM":
-				t_x = t_x - t_x/3f;
+				labelY = labelY - labelY/3f;
 				break;
 			}
 			
-			oChild.transform.localPosition = new Vector3(-width * 0.1f - (width * 0.1f) * 0.03f, t_x, 0);
+			oChild.transform.localPosition = new Vector3(-width * 0.1f - (width * 0.1f) * 0.03f, labelY, 0);
 		}
 		else
 		{
@@ -623,12 +623,12 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
 			float height = oPOIProp.m_height;
 			
 			Vector3[] vertices = new Vector3[4];
-			float width2 = (float)width * 0.5f;
-			float height2 = (float)height * 0.5f;
-			float i = Mathf.Max(width2, height2);
+			float halfWidth = width * 0.5f;
+			float halfHeight = height * 0.5f;
+			float longerHalf = Mathf.Max(halfWidth, halfHeight);
 
-			float n_width = width2/i;
-			float n_height = height2/i;
+			float n_width = halfWidth/longerHalf;
+			float n_height = halfHeight/longerHalf;
 			
 			switch(anchor)
 			{
@@ -762,8 +762,8 @@ public class KSDynamicPOI : KSSingleton<KSDynamicPOI>
             return null;
         }
         Texture2D texture2D = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-        bool encoded = texture2D.LoadImage(arr_bytes);
-        if (!encoded)
+        bool decoded = texture2D.LoadImage(arr_bytes);
+        if (!decoded)
         {
             return null;
         }

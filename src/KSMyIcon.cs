@@ -136,9 +136,9 @@ public class KSMyIcon : MonoBehaviour {
             m_oMyIcon.transform.position + Camera.main.transform.rotation * Vector3.back,
             Camera.main.transform.rotation * Vector3.up);
 
-        float kLeftDistance = m_CashPlane.GetDistanceToPoint(m_oMyIcon.transform.position);
+        float planeDistance = m_CashPlane.GetDistanceToPoint(m_oMyIcon.transform.position);
         float widthByTexture = m_oMyIcon.GetComponent<KSPOIProp>().m_width;
-        float realWidth = kLeftDistance * fieldOfViewNum * KSMain.Instance.camera_aspect;
+        float realWidth = planeDistance * fieldOfViewNum * KSMain.Instance.camera_aspect;
         float viewportWidth = realWidth / KSMain.Instance.camera_width * widthByTexture * 0.5f;
 
         m_oMyIcon.transform.localScale = new Vector3(-viewportWidth, -viewportWidth, 1);
