@@ -233,7 +233,7 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
         // Each POI gets its own copy of the shared quad so its own uv can be set without changing
         // the other icons. The mesh it replaces is freed.
         UnityEngine.Object.Destroy(oMesh);
-        oMesh = (Mesh)UnityEngine.Object.Instantiate(oResMesh);
+        oMesh = UnityEngine.Object.Instantiate(oResMesh);
         oMesh.uv = uv;
         meshFilter.sharedMesh = oMesh;
 
@@ -267,7 +267,7 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
         string txt_root = name + "txt_root";
         GameObject oParent = new GameObject(txt_root);
         oParent.name = txt_root;
-        GameObject oTXT = UnityEngine.Object.Instantiate(m_oPOIResource) as GameObject;
+        GameObject oTXT = UnityEngine.Object.Instantiate(m_oPOIResource);
         oTXT.transform.parent = oParent.transform;
         oTXT.transform.localPosition = new Vector3(-6f, 7.1f, 0.0f);
         // Negative scale mirrors the label to match the -forward facing used by LookAt in the
