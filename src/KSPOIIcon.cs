@@ -94,11 +94,11 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
         float height = 64f;
 
         // 화면 비율에 맞게 보정
-        float w2 = width * 0.5f;
-        float h2 = height * 0.5f;
-        float k = Mathf.Max(w2, h2);
-        float wx = w2 / k;
-        float hx = h2 / k;
+        float halfWidth = width * 0.5f;
+        float halfHeight = height * 0.5f;
+        float longerHalf = Mathf.Max(halfWidth, halfHeight);
+        float wx = halfWidth / longerHalf;
+        float hx = halfHeight / longerHalf;
         // The quad hangs below its pivot, so the POI position marks the top edge of the icon
         // rather than its centre.
         vertices[0] = new Vector3(-wx, -hx * 2f, 0.0f);
@@ -252,12 +252,12 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
         model.CategoryID = info.CategoryID;
         model.eType = KSModel.eModelType.poi;
         // 클릭이 되도록 컬라이더 설정
-        BoxCollider sc = oEle.AddComponent<BoxCollider>();
-        Vector3 bcsc = sc.size;
+        BoxCollider clickBox = oEle.AddComponent<BoxCollider>();
+        Vector3 boxSize = clickBox.size;
         float kvalue = 0.7f;
         // Enlarges the click box by 70 percent in x and y, e.g. a 2 by 2 quad gets a 3.4 by 3.4
         // box, and flattens z to 0.
-        sc.size = new Vector3(bcsc.x * kvalue + bcsc.x, bcsc.y * kvalue + bcsc.y, 0.0f);
+        clickBox.size = new Vector3(boxSize.x * kvalue + boxSize.x, boxSize.y * kvalue + boxSize.y, 0.0f);
 
         DictObject.Add(info.POIID, oEle);
         // New icons start hidden; callers must show them through ShowPoi, AllShowEx or a category
@@ -511,20 +511,20 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
     public KSPOIInfo GetPOIInfo(string catagory_id, string poi_id)
     {
         KSTablePOIInfo poiinfo = KSSingleton<KSTablePOI>.Instance.TablePOIInfo;
-        List<KSPOIInfo> Ids = new List<KSPOIInfo>();
+        List<KSPOIInfo> categoryPois = new List<KSPOIInfo>();
         for (int i = 0; i < poiinfo.GetCount(); i ++)
         {
             KSPOIInfo info = poiinfo.GetChild(i);
             if (info.CategoryID == catagory_id)
             {
-                Ids.Add(info);
+                categoryPois.Add(info);
             }
         }
-        foreach (KSPOIInfo id in Ids)
+        foreach (KSPOIInfo poi in categoryPois)
         {
-            if (id.POIID.Equals(poi_id))
+            if (poi.POIID.Equals(poi_id))
             {
-                return id;
+                return poi;
             }
         }
 
@@ -742,10 +742,10 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
                     }
 
                     // all
-                    foreach (string ee in result)
+                    foreach (string poiId in result)
                     {
                         // Throws if a table POI in the category has no created icon.
-                        GameObject obj = DictObject[ee];
+                        GameObject obj = DictObject[poiId];
                         this.SetShow(obj, bShow);
                     }
                 }
@@ -811,10 +811,10 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
                 List<string> catids = new List<string>();
                 for (int i = 0; i < cats.Length; i++)
                 {
-                    KSCategory cc = cats[i];
-                    if (cc.ParentID == filter_category)
+                    KSCategory category = cats[i];
+                    if (category.ParentID == filter_category)
                     {
-                        catids.Add(cc.CategoryID);
+                        catids.Add(category.CategoryID);
                     }
                 }
 
