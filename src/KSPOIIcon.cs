@@ -32,7 +32,7 @@ public class KSPOIIcon : KSSingleton<KSPOIIcon>
     private Color m_TextColor = Color.black;
 
     /// <summary>
-    /// Declared static but never filled or read in the shown code; LOD comes from each KSCategory
+    /// Declared static but never filled or read anywhere; LOD comes from each KSCategory
     /// instead.
     /// </summary>
     private static Dictionary<string, int> lod_distance;
