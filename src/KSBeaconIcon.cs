@@ -172,7 +172,7 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
         // A copy of the template, so setting this beacon's UVs leaves oResMesh and the other icons
         // unchanged. The mesh it replaces is freed.
         Object.Destroy(Object_mesh);
-        Object_mesh = UnityEngine.Object.Instantiate(oResMesh) as Mesh; //500KB
+        Object_mesh = UnityEngine.Object.Instantiate(oResMesh); //500KB
         Object_mesh.uv = uv;
         mf.sharedMesh = Object_mesh;
         //--------------------------------------
