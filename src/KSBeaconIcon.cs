@@ -42,10 +42,10 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
             return null;
         }
         Texture2D tex = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-        bool Check = tex.LoadImage(bmpBytes);
+        bool bIsLoad = tex.LoadImage(bmpBytes);
         // A missing file, or LoadImage returning false for unreadable bytes, gives the caller null
         // rather than a 1x1 placeholder.
-        if (Check == false)
+        if (bIsLoad == false)
         {
             return null;
         }
@@ -65,10 +65,10 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
         m_RootBeacon.name = "Root_Beacon";
         m_RootBeacon.transform.position = Vector3.zero;
 
-        string sTEt2DName = "MyBeaconAtlas.png";
+        string atlasName = "MyBeaconAtlas.png";
         // The material is cached by atlas file name, so Begin reuses it after End instead of
         // reloading the texture.
-        mat = KSTextureSystem.Instance.GetMaterial(sTEt2DName);
+        mat = KSTextureSystem.Instance.GetMaterial(atlasName);
         if (mat == null)
         {
             tex = this.CreateTexture("MyBeaconAtlas.png");
@@ -77,7 +77,7 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
             mat.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f));
             mat.mainTexture = tex;
 
-            KSTextureSystem.Instance.RegMaterial(sTEt2DName, tex, mat);
+            KSTextureSystem.Instance.RegMaterial(atlasName, tex, mat);
         }
 
         oResMesh = new Mesh();
@@ -215,9 +215,9 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
             float Dis = cameraPlane.GetDistanceToPoint(oTemp.transform.position);
 
             // World height of one screen pixel at distance Dis.
-            float fHalfHeight = 2.0f / Screen.height * Dis * Mathf.Tan(0.5f * Camera.main.fieldOfView * Mathf.Deg2Rad);
+            float fPixelHeight = 2.0f / Screen.height * Dis * Mathf.Tan(0.5f * Camera.main.fieldOfView * Mathf.Deg2Rad);
             float fDefaultScale = Screen.height * 50 / 720.0f;
-            float fScale = fDefaultScale * fHalfHeight * fScreenAspect;
+            float fScale = fDefaultScale * fPixelHeight * fScreenAspect;
             oTemp.transform.localScale = new Vector3(-fScale, -fScale, 1.0f);
         }
     }
@@ -234,18 +234,18 @@ public class KSBeaconIcon : KSSingleton<KSBeaconIcon>
             oTemp.transform.LookAt(oTemp.transform.position + Camera.main.transform.rotation * Vector3.back, Camera.main.transform.rotation * Vector3.up);
             float Dis = cameraPlane.GetDistanceToPoint(oTemp.transform.position);
 
-            float y = 64.0f;
+            float iconWidth = 64.0f;
             // This is the full visible height at distance Dis. For example, Dis 10 and fov 60 give
             // 2 * 10 * tan 30° ≈ 11.55.
-            float cameraHalfCameraY = 2.0f * Dis * Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            float cameraHalfCameraX = cameraHalfCameraY * KSMain.Instance.camera_aspect;
+            float visibleHeight = 2.0f * Dis * Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float visibleWidth = visibleHeight * KSMain.Instance.camera_aspect;
             // World units per camera_width pixel times 32. With aspect 0.5625 the width is about
             // 6.5, and 6.5 / 1080 * 32 ≈ 0.19. Because the quad is 2 units wide, the icon stays
             // about 64 pixels wide.
-            float xP = cameraHalfCameraX / KSMain.Instance.camera_width * y * 0.5f;
+            float iconScale = visibleWidth / KSMain.Instance.camera_width * iconWidth * 0.5f;
 
             // Negating x and y turns the quad 180° in its plane, without mirroring the texture.
-            oTemp.transform.localScale = new Vector3(-xP, -xP, 1.0f);
+            oTemp.transform.localScale = new Vector3(-iconScale, -iconScale, 1.0f);
         }
     }
 
