@@ -20,7 +20,7 @@ public class POIIcon : MonoBehaviour
     {
         // Converting to Vector2 discards depth, so ScreenToWorldPoint places the object on
         // oTargetCamera's near plane.
-        Vector2 hmm = Camera.main.WorldToScreenPoint(oTarget.transform.position);
-        this.transform.position = oTargetCamera.ScreenToWorldPoint(hmm);
+        Vector2 screenPoint = Camera.main.WorldToScreenPoint(oTarget.transform.position);
+        this.transform.position = oTargetCamera.ScreenToWorldPoint(screenPoint);
     }
 }
