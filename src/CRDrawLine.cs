@@ -12,16 +12,16 @@ public class CRDrawLine : MonoBehaviour {
 		Vector2 d = end - start;
 		// Turns the slope into degrees. A vertical line divides by zero, and Atan of infinity
 		// still gives 90 degrees. A line of zero length has no slope and is not turned.
-		float a = d == Vector2.zero ? 0F : 57.29578F * Mathf.Atan(d.y / d.x);
+		float angle = d == Vector2.zero ? 0F : 57.29578F * Mathf.Atan(d.y / d.x);
 		// Atan only covers -90 to 90, so leftward lines are turned the other way.
-		if(d.x < 0F) { a += 180F; }
+		if(d.x < 0F) { angle += 180F; }
 		
 		// width / 2 is integer division, so width 1 gives 0 and width 5 gives 2.
-		int width2 = (int)Mathf.Ceil((float)(width / 2));
-		GUIUtility.RotateAroundPivot(a, start);
-		GUI.DrawTexture(new Rect(start.x, start.y - width2, d.magnitude, width), lineTex);
+		int halfWidth = (int)Mathf.Ceil((float)(width / 2));
+		GUIUtility.RotateAroundPivot(angle, start);
+		GUI.DrawTexture(new Rect(start.x, start.y - halfWidth, d.magnitude, width), lineTex);
 		// Undoes the rotation so GUI drawing after this is not turned.
-		GUIUtility.RotateAroundPivot(-a, start);
+		GUIUtility.RotateAroundPivot(-angle, start);
 		
 		GUI.color = savedColor;
 	}
