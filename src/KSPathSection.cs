@@ -53,7 +53,7 @@ public class PathSectionUnit
         BuildBoundUnit();
 
         oArrowPrefab = KSPassRouteSystem.Instance.oArrowPrefab;
-        oArrow = GameObject.Instantiate(oArrowPrefab) as GameObject;
+        oArrow = GameObject.Instantiate(oArrowPrefab);
         oArrow.name = "arrow";
         // The arrow sits on the last raw waypoint, not the smoothed end, and faces along the final
         // raw segment.
@@ -315,7 +315,7 @@ public class KSPassMaterial : MonoBehaviour
     {
         if( m_DictMaterial.ContainsKey(color))
         {
-            return m_DictMaterial[color] as Material;
+            return m_DictMaterial[color];
         }
 
         return null;
