@@ -340,8 +340,8 @@ public class KSPassMaterial : MonoBehaviour
         KSUtilAPI.Log("KSPassMaterial  OnDestory : start ");
         foreach (KeyValuePair<Color, Material> kvp in m_DictMaterial)
         {
-            Material materials = kvp.Value;
-            GameObject.DestroyImmediate(materials);
+            Material material = kvp.Value;
+            GameObject.DestroyImmediate(material);
         }
         m_DictMaterial.Clear();
         KSUtilAPI.Log("KSPassMaterial  OnDestory : end ");
@@ -535,7 +535,7 @@ public class KSPassRouteSystem : MonoBehaviour
 
         List<Vector3> ListVector = new List<Vector3>();
 
-        foreach (OnePathData data1 in ListTotalPath)
+        foreach (OnePathData path in ListTotalPath)
         {
             ListVector.Clear();
             // These defaults are always replaced, because every path begins with its bStart
@@ -545,9 +545,9 @@ public class KSPassRouteSystem : MonoBehaviour
             float arrowsize_width = 0.05f;
             float arrowsize_height = 0.05f;
 
-            for (int i = 0; i < data1.data.Count; ++i)
+            for (int i = 0; i < path.data.Count; ++i)
             {
-                WayPointData wayPoint = data1.data[i];
+                WayPointData wayPoint = path.data[i];
                 if( wayPoint.bStart )
                 {
                     color = wayPoint.color;
@@ -562,9 +562,9 @@ public class KSPassRouteSystem : MonoBehaviour
             KSPassArrow.Instance.Add(ListVector, color, length, arrowsize_width, arrowsize_height);
 
             ListVector.Clear();
-            for (int i = 0; i < data1.data.Count; ++i)
+            for (int i = 0; i < path.data.Count; ++i)
             {
-                WayPointData wayPoint = data1.data[i];
+                WayPointData wayPoint = path.data[i];
                 if (wayPoint.bStart)
                 {
                     // The shadow pass uses colorShadow but keeps the same length and arrow sizes.
