@@ -1191,7 +1191,7 @@ public class KSAndroidPluginManager : MonoBehaviour
 			m_messageExt = JsonReader.Deserialize<KSCommandMessageExt>(Msg.message);
 			KSUtilAPI.Log("setUXText msg : " + Msg.message);
 		
-			KSCommonAPI.Instance.setUXTest( m_messageExt.Param1, m_messageExt.Param2 );
+			KSCommonAPI.Instance.setUXText( m_messageExt.Param1, m_messageExt.Param2 );
 					
 		}else
 		if(Msg.messageType.Equals("showUXById"))

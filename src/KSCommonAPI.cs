@@ -664,9 +664,9 @@ public class KSCommonAPI : MonoBehaviour
 		KSTouchControl.Instance.setInitCameraParam( angle, rot, zoom, zoom_min, zoom_max);
 	}
 
-	public void setUXTest(string ux_id, string ux_text)
+	public void setUXText(string ux_id, string ux_text)
 	{
-		UXEditorManager.Instance.setUXTest(ux_id, ux_text );
+		UXEditorManager.Instance.setUXText(ux_id, ux_text );
 	}
 
 	/// <summary>

@@ -332,7 +332,7 @@ public class UXEditorManager : MonoBehaviour
 	/// Unknown ids are ignored. For buttons both the widget and the stored model change, so a later
 	/// save keeps the text; for labels only the widget changes.
 	/// </summary>
-	public void setUXTest( string ux_id, string ux_text )
+	public void setUXText( string ux_id, string ux_text )
 	{
 		if (m_Dict.ContainsKey(ux_id))
 		{
