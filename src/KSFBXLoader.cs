@@ -218,10 +218,7 @@ public class KSFBXLoader : KSSingleton<KSFBXLoader> {
             // still taken from the original texture name.
             if (aiMaterial.MaterialName.Contains("shadow"))
             {
-                string shadowPath = string.Empty;
-                shadowPath += "shadow";
-                shadowPath += ".png";
-                name = shadowPath;
+                name = "shadow.png";
             }
 
             KSUtilAPI.Log("KSFBXLoader CacheMaterials 01" + name);
